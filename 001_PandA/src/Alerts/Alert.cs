@@ -1,0 +1,21 @@
+using System;
+using PandA.Alerts.Json;
+using PandA.Utils;
+
+namespace PandA.Alerts {
+    internal sealed class Alert {
+        internal DateTime EventDate { get; set; }
+        internal int Id { get; set; }
+
+        internal Alert () {
+
+        }
+
+        public static explicit operator Alert (JsonAlert json) {
+            return new Alert {
+                EventDate = TimeConverter.ToDateTime (json.Event),
+                Id = json.Id
+            };
+        }
+    }
+}

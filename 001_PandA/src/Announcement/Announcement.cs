@@ -1,0 +1,22 @@
+using System;
+using PandA.Net;
+using PandA.Utils;
+
+namespace PandA.Announcement
+{
+    internal sealed class Announcement
+    {
+        internal string Title { get; set; }
+        internal HtmlContent Body { get; set; }
+        internal DateTime CreatedOn { get; set; }
+
+        internal Announcement() { }
+
+        public static explicit operator Announcement(Json.JsonAnnouncement json) => new Announcement
+        {
+            Title = json.EntityTitle,
+            Body = new HtmlContent(json.Body),
+            CreatedOn = TimeConverter.ToDateTime(json.CreatedOn)
+        };
+    }
+}

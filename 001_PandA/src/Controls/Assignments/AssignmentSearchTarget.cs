@@ -1,0 +1,12 @@
+using PandA.Lectures;
+
+namespace PandA.Controls.Assignments
+{
+    internal enum AssignmentSearchTarget : byte
+    {
+        All,
+        Title,
+        Lecture,
+        Comment
+    }
+}

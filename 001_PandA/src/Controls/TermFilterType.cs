@@ -1,0 +1,14 @@
+using PandA.Lectures;
+using PandA.Utils;
+
+namespace PandA.Controls
+{
+    public enum TermFilterType : byte
+    {
+        [XmlRepresentation("all"), DisplayRepresentation("全学期")]
+        AllTerms,
+
+        [XmlRepresentation("current"), DisplayRepresentation("今学期")]
+        CurrentTerm,
+    }
+}

@@ -1,0 +1,6 @@
+namespace PandA.Controls.Timetable
+{
+	internal class TermItem
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace PandA.Net.HtmlBuilders
+{
+    internal sealed class Body : HtmlTag
+    {
+        internal Body() : base("body") { }
+    }
+}

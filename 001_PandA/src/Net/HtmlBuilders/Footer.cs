@@ -1,0 +1,7 @@
+namespace PandA.Net.HtmlBuilders
+{
+    internal sealed class Footer : HtmlTag
+    {
+        internal Footer() : base("footer") { }
+    }
+}

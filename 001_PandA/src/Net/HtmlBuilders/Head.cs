@@ -1,0 +1,7 @@
+namespace PandA.Net.HtmlBuilders
+{
+    internal sealed class Head : HtmlTag
+    {
+        internal Head() : base("head") { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PandA.Net.HtmlBuilders
+{
+    internal sealed class Header : HtmlTag
+    {
+        internal Header() : base("header") { }
+    }
+}

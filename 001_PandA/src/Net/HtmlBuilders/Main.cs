@@ -1,0 +1,7 @@
+namespace PandA.Net.HtmlBuilders
+{
+    internal sealed class Main : HtmlTag
+    {
+        internal Main() : base("main") { }
+    }
+}

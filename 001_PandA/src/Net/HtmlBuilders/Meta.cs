@@ -1,0 +1,7 @@
+namespace PandA.Net.HtmlBuilders
+{
+    internal sealed class Meta : AttributesInitializableHtmlTag
+    {
+        internal Meta() : base("meta", true) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PandA.Net.HtmlBuilders
+{
+    internal sealed class OrderedList : ListTag
+    {
+        internal OrderedList() : base("ol") { }
+    }
+}

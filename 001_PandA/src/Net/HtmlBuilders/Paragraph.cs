@@ -1,0 +1,7 @@
+namespace PandA.Net.HtmlBuilders
+{
+    internal sealed class Paragraph : HtmlTextTag
+    {
+        internal Paragraph(string text) : base("p", text) { }
+    }
+}

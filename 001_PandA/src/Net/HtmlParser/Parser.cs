@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using PandA.Net.HtmlBuilders;
+
+namespace PandA.Net.HtmlParser
+{
+    internal class Parser
+    {
+        private static readonly string[] singleTags = new string[]
+        {
+            "area", "base", "br", "col", "command", "embed", "hr", "img", "input", "keygen", "link", "meta", "param", "source", "track", "wbr",
+        };
+        private static readonly string[] plainTags = new string[]
+        {
+            "pre", "script",
+        };
+        private static readonly Dictionary<string, string[]> omission = new Dictionary<string, string[]>
+        {
+            { "dd", new[] { "dd", "dt" } },
+            { "dt", new[] { "dd", "dt" } },
+            { "li", new[] { "li" } },
+            { "optgroup", new[] { "optgroup" } },
+            { "option", new[] { "optgroup", "option" } },
+            { "p", new[]
+            {
+                "address", "article", "aside", "blockquote", "details", "div", "dl", "fieldset", "figcaption",
+                "figure", "footer", "form", "h1", "h2", "h3", "h4", "h5", "h6", "header", "hgroup", "hr", "menu", "nav",
+                "ol", "p", "pre", "section", "table", "ul"
+            } },
+            { "rp", new[] { "rp", "rt" } },
+            { "rt", new[] { "rp", "rt" } },
+            { "tbody", new[] { "tbody", "tfoot" } },
+            { "td", new[] { "td", "th" } },
+            { "th", new[] { "td", "th" } },
+            { "tr", new[] { "tr" } },
+        };
+
+        private readonly string source;
+        private int positon;
+        protected HtmlTag currentTag;
+        protected Stack<string> tags = new Stack<string>();
+
+        protected char CurrentChar => source[positon];
+        protected bool Eof => positon >= source.Length;
+        protected int Remaining => source.Length - positon;
+        internal HtmlTag Tree { get; private set; }
+
+        internal Parser(string source)
+        {
+            this.source = source;
+        }
+
+        internal virtual void Parse()
+        {
+            try
+            {
+                SkipWhiteSpace();
+                if (Remaining >= 9 && Peek(9) == "<!DOCTYPE")
+                {
+                    while (CurrentChar != '>') positon++;
+                    positon++;
+                }
+                while (!Eof)
+                {
+                    SkipComment();
+                    if (CurrentChar == '<')
+                    {
+                        positon++;
+                        SkipWhiteSpace();
+                        if (CurrentChar != '/')
+                        {
+                            if (tags.Count>0 && plainTags.Contains(tags.Peek()))
+                            {
+                                ReadText();
+                                continue;
+                            }
+
+                            string name = ReadTagName();
+
+                            if (tags.Count > 0)
+                            {
+                                if (omission.TryGetValue(tags.Peek(), out string[] value) && value.Contains(name))
+                                {
+                                    tags.Pop();
+                                }
+                            }
+
+                            bool isSingle = singleTags.Contains(name);
+                            HtmlTag newTag = new HtmlTag(name, isSingle);
+                            currentTag?.AddChild(newTag);
+                            if (!isSingle)
+                            {
+                                tags.Push(name);
+                                currentTag = newTag;
+                            }
+
+                            ReadAttributes(newTag);
+                            positon++;
+                        }
+                        else
+                        {
+                            positon++;
+                            SkipWhiteSpace();
+                            string name = ReadTagName();
+                            if (tags.Pop().ToUpper() != name.ToUpper()) throw new HtmlParserException();
+                            while (CurrentChar != '>') positon++;
+                            positon++;
+                            SkipComment();
+                            currentTag = currentTag.Parent ?? currentTag;
+                        }
+                    }
+                    else
+                    {
+                        ReadText();
+                        continue;
+                    }
+                }
+                Tree = currentTag.Parent ?? currentTag;
+            }
+            catch (Exception e)
+            {
+                throw new HtmlParserException("An error occurred while parsing and cannot continue processing.", e);
+            }
+        }
+
+        protected string Peek(int length = 1) => source.Substring(positon, length);
+
+        protected string Read(int length)
+        {
+            string result = source.Substring(positon, length);
+            positon += length;
+            return result;
+        }
+
+        protected int Progress(int value)
+        {
+            return positon += value;
+        }
+
+        protected virtual bool IsWhiteSpace(char c)
+        {
+            return char.IsWhiteSpace(c);
+        }
+
+        protected void SkipWhiteSpace()
+        {
+            while (!Eof && IsWhiteSpace(CurrentChar)) positon++;
+        }
+
+        protected virtual void SkipComment()
+        {
+            SkipWhiteSpace();
+            if (Remaining < 4) return;
+            if (Peek(4) != "<!--") return;
+            positon += 4;
+            while (Peek(3) != "-->") positon++;
+            positon += 3;
+            SkipComment();
+        }
+
+        protected virtual string ReadTagName()
+        {
+            StringBuilder tag = new StringBuilder();
+            while (!IsWhiteSpace(CurrentChar) && CurrentChar != '>' && CurrentChar != '/')
+            {
+                tag.Append(CurrentChar);
+                positon++;
+            }
+            SkipWhiteSpace();
+            return tag.ToString().ToLower();
+        }
+
+        protected virtual void ReadAttributes(HtmlTag tag)
+        {
+            if (tag is null) return;
+            while (CurrentChar != '>' && !(Remaining >= 2 && Peek(2) == "/>"))
+            {
+                SkipWhiteSpace();
+                StringBuilder key = new StringBuilder();
+                while (CurrentChar != '=' && CurrentChar != '>' && !IsWhiteSpace(CurrentChar))
+                {
+                    key.Append(CurrentChar);
+                    positon++;
+                }
+                SkipWhiteSpace();
+                char separator;
+                if (Peek(1) == "=")
+                {
+                    positon++;
+                    SkipWhiteSpace();
+                    separator = CurrentChar;
+                    positon++;
+                }
+                else
+                {
+                    tag.AddAttribute(key.ToString());
+                    continue;
+                }
+                StringBuilder value = new StringBuilder();
+                while (CurrentChar != separator)
+                {
+                    value.Append(CurrentChar);
+                    positon++;
+                }
+                tag.AddAttribute(key.ToString(), value.ToString());
+                positon++;
+                SkipWhiteSpace();
+            }
+            while (CurrentChar != '>') positon++;
+        }
+
+        private void ReadText()
+        {
+            StringBuilder text = new StringBuilder();
+            while (CurrentChar != '<')
+            {
+                text.Append(CurrentChar);
+                positon++;
+            }
+            currentTag.AddChild((HtmlText)text.ToString());
+        }
+    }
+}

@@ -1,0 +1,8 @@
+/*
+ * Declares an empty class with no members.
+ */
+namespace PandA.Zoom;
+
+internal sealed class ZoomLink
+{
+}

@@ -1,0 +1,10 @@
+namespace PandA.Toast
+{
+    public enum Scenario
+    {
+        Default,
+        Alarm,
+        Reminder,
+        IncomingCall
+    }
+}

@@ -1,0 +1,9 @@
+namespace PandA.Toast
+{
+    public enum ShortcutWindowState
+    {
+        Normal,
+        Maximized,
+        Minimized
+    }
+}

@@ -1,0 +1,9 @@
+namespace PandA.Toast
+{
+    public enum ToastUpdateResult
+    {
+        Succeeded,
+        Failed,
+        NotificationNotFound
+    }
+}
