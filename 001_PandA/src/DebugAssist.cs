@@ -20,7 +20,7 @@ internal static class DebugAssist
 
     internal static void Close() => writer.Close();
 
-    internal static void DebugPrint(this string s,
+    internal static void DebugPrint(string s,
         [CallerMemberName] string memberName = "",
         [CallerFilePath] string sourceFilePath = "",
         [CallerLineNumber] int sourceLineNumber = 0)
@@ -28,6 +28,12 @@ internal static class DebugAssist
         writer.WriteLine($"[{DateTime.UtcNow:yyyy-MM-dd HH:mm:ss.ffffff}] {memberName} ({sourceLineNumber}): {s}");
         writer.Flush();
     }
+
+    internal static void DebugPrint(string s, LogLevel level,
+        [CallerMemberName] string memberName = "",
+        [CallerFilePath] string sourceFilePath = "",
+        [CallerLineNumber] int sourceLineNumber = 0)
+        => DebugPrint($"[{level}] {s}", memberName, sourceFilePath, sourceLineNumber);
 
     [Conditional("DEBUG")]
     internal static void DebugPrint(this Exception e)

@@ -167,16 +167,19 @@ internal static class Kernel
     }
 
     /// <summary>
-    /// Reading Handle creates the window handle if it does not exist yet; each call must be paired
-    /// with EndControlUpdate or the control stays frozen.
+    /// A control without a window handle has nothing to redraw and is left alone: creating its handle
+    /// before it has a parent leaves it unparented under Mono. Each call must be paired with
+    /// EndControlUpdate or the control stays frozen.
     /// </summary>
-    internal static void BeginControlUpdate(Control control)
+    internal static void BeginControlUpdate(this Control control)
     {
+        if (!control.IsHandleCreated) return;
         SendMessage(new HandleRef(control, control.Handle), WM_SETREDRAW, IntPtr.Zero, IntPtr.Zero);
     }
 
-    internal static void EndControlUpdate(Control control)
+    internal static void EndControlUpdate(this Control control)
     {
+        if (!control.IsHandleCreated) return;
         // Turning redrawing back on does not repaint by itself, so Invalidate and Refresh force
         // the repaint.
         SendMessage(new HandleRef(control, control.Handle), WM_SETREDRAW, new IntPtr(1), IntPtr.Zero);

@@ -7,5 +7,8 @@ namespace PandA
 		Information = 0x02,
 		Debug       = 0x03,
 		All         = 0xff,
+		Error       = Critical,
+		Info        = Information,
+		Verbose     = All,
 	}
 }

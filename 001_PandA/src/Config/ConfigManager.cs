@@ -57,7 +57,7 @@ namespace PandA.Config
 
         internal static SubmissionFilterType AssignmentSubmissionFilter
         {
-            get => config?.AppConfig?.AssignmentFilterConfig.Submission ?? SubmissionFilterType.NoFilter;
+            get => config?.AppConfig?.AssignmentFilterConfig.Submission ?? SubmissionFilterType.All;
             set
             {
                 config.AppConfig.AssignmentFilterConfig.Submission = value;
@@ -67,7 +67,7 @@ namespace PandA.Config
 
         internal static TermFilterType AssignmentTermFilter
         {
-            get => config?.AppConfig?.AssignmentFilterConfig.Term ?? TermFilterType.NoFilter;
+            get => config?.AppConfig?.AssignmentFilterConfig.Term ?? TermFilterType.AllTerms;
             set
             {
                 config.AppConfig.AssignmentFilterConfig.Term = value;
@@ -97,7 +97,7 @@ namespace PandA.Config
 
         internal static ScoreFilterType ScoreFilter
         {
-            get => config?.AppConfig?.ScoreFilterConfig.Score ?? ScoreFilterType.Sort;
+            get => config?.AppConfig?.ScoreFilterConfig.Score ?? ScoreFilterType.All;
             set
             {
                 config.AppConfig.ScoreFilterConfig.Score = value;
@@ -107,7 +107,7 @@ namespace PandA.Config
 
         internal static TermFilterType ScoreTermFilter
         {
-            get => config?.AppConfig?.ScoreFilterConfig.Term ?? TermFilterType.NoFilter;
+            get => config?.AppConfig?.ScoreFilterConfig.Term ?? TermFilterType.AllTerms;
             set
             {
                 config.AppConfig.ScoreFilterConfig.Term = value;
@@ -168,6 +168,10 @@ namespace PandA.Config
             }
         }
 
+        internal static string LmsUrl => config.AppConfig.LmsUrl;
+
+        internal static string LoginServerUrl => config.AppConfig.LoginServerUrl;
+
         internal static string WebhookUrl
         {
             get => config.AppConfig.WebhookUrl;
@@ -181,7 +185,7 @@ namespace PandA.Config
 
         internal static TimetableLayout TimetableLayout
         {
-            get => config?.AppConfig?.TimetableLayoutConfig ?? TimetableLayout.SameLength;
+            get => config?.AppConfig?.TimetableLayoutConfig ?? TimetableLayout.Normal;
             set
             {
                 config.AppConfig.TimetableLayoutConfig = value;

@@ -1,7 +1,7 @@
 /*
- * Brackets a stretch of work on a control. Construction sends window message 0x000B to the
- * control's handle with a zero first parameter. Terminate sends the same message with 1, then
- * calls Invalidate and Refresh so the control repaints. The first send runs on the caller's
+ * Brackets a stretch of work on a control. Construction turns the control's redrawing off through
+ * Kernel.BeginControlUpdate. Terminate turns it back on through Kernel.EndControlUpdate, which
+ * also repaints the control. The first send runs on the caller's
  * thread, while the ending step is marshalled through ControlExtensions.Invoke, which drops an
  * InvalidOperationException.
  */
@@ -29,20 +29,12 @@ namespace PandA.Controls
 
         internal static void BeginControlUpdate(Control control)
         {
-            // Reading Handle creates the window handle if the control has none yet.
-            var handleRef = new HandleRef(control, control.Handle);
-            _ = Win32Api.SendMessage(handleRef, 0x000B, IntPtr.Zero, IntPtr.Zero);
+            Kernel.BeginControlUpdate(control);
         }
 
         internal static void EndControlUpdate(Control control)
         {
-            Action method = delegate
-            {
-                var handleRef = new HandleRef(control, control.Handle);
-                _ = Win32Api.SendMessage(handleRef, 0x000B, new IntPtr(1), IntPtr.Zero);
-                control.Invalidate();
-                control.Refresh();
-            };
+            Action method = () => Kernel.EndControlUpdate(control);
             ControlExtensions.Invoke(control, method);
         }
     }

@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using PandA.Net.Api;
 using PandA.Utils;
-using static PandA.Utils.NativeMethods;
 using Path = System.IO.Path;
 
 namespace PandA.Controls

@@ -322,6 +322,8 @@ internal class MainForm : Form
   {
     if (isClosing)
     {
+      // Application.Exit closes this form again (Mono raises FormClosing once more).
+      base.FormClosing -= ClosingEventHandler!;
       Application.Exit();
     }
     else

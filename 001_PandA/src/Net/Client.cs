@@ -27,15 +27,19 @@ namespace PandA.Net
 {
     internal static class Client
     {
-        private const string LogoutUrl = "https://panda.ecs.kyoto-u.ac.jp/portal/logout";
-        private const string LoginUrl = "https://cas.ecs.kyoto-u.ac.jp/cas/login?service=https%3A%2F%2Fpanda.ecs.kyoto-u.ac.jp%2Fsakai-login-tool%2Fcontainer";
-        private const string SiteInfoUrl = "https://panda.ecs.kyoto-u.ac.jp/direct/site.json";
-        private const string AssignmentUrl = "https://panda.ecs.kyoto-u.ac.jp/direct/assignment/my.json";
-        private const string ScoresUrl = "https://panda.ecs.kyoto-u.ac.jp/direct/gradebook/my.json";
+        // The config file's lms-url and login-url settings replace these two base addresses.
+        private static readonly string PandAUrl = ConfigManager.LmsUrl ?? "https://panda.ecs.kyoto-u.ac.jp";
+        private static readonly string CasUrl = ConfigManager.LoginServerUrl ?? "https://cas.ecs.kyoto-u.ac.jp";
 
-        private const string ResourceUrlBase = "https://panda.ecs.kyoto-u.ac.jp/direct/content/site/";
-        private const string AnnouncementUrlBase = "https://panda.ecs.kyoto-u.ac.jp/direct/announcement/site/";
-        private const string LectureUrlBase = "https://panda.ecs.kyoto-u.ac.jp/portal/site/";
+        private static readonly string LogoutUrl = PandAUrl + "/portal/logout";
+        private static readonly string LoginUrl = CasUrl + "/cas/login?service=" + Uri.EscapeDataString(PandAUrl + "/sakai-login-tool/container");
+        private static readonly string SiteInfoUrl = PandAUrl + "/direct/site.json";
+        private static readonly string AssignmentUrl = PandAUrl + "/direct/assignment/my.json";
+        private static readonly string ScoresUrl = PandAUrl + "/direct/gradebook/my.json";
+
+        private static readonly string ResourceUrlBase = PandAUrl + "/direct/content/site/";
+        private static readonly string AnnouncementUrlBase = PandAUrl + "/direct/announcement/site/";
+        private static readonly string LectureUrlBase = PandAUrl + "/portal/site/";
 
         private static readonly InternalClient client = new();
 
@@ -66,7 +70,7 @@ namespace PandA.Net
                 if (res.StatusCode != HttpStatusCode.OK)
                 {
                     DebugPrint("Failed to connect to login.");
-                    ShowNotification("PandAに接続できませんでした。");
+                    ShowNotification("PandAに接続できませんでした。", "ネットワークエラー", ToolTipIcon.Warning);
                     return false;
                 }
 
@@ -131,7 +135,7 @@ namespace PandA.Net
             {
                 ConfigManager.ClearCredential();
                 MessageBox.Show("認証に失敗しました。\nログイン情報を削除して終了します。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Environment.Exit((int)ExitCode.AuthenticationFailed);
+                Environment.Exit(EXIT_ERROR_AUTHENTICATION);
             }
 
             foreach (var str in siteList)
@@ -285,7 +289,7 @@ namespace PandA.Net
             return (ResourceFiles)Content.Json.JsonContents.FromJson(str);
         }
 
-        internal static async Task<Announcements> GetAnnouncements(string id)
+        internal static async Task<Announcement.Announcements> GetAnnouncements(string id)
         {
             var url = AnnouncementUrlBase + id + ".json";
             DebugPrint("Waiting to enter the semaphore.");
@@ -329,7 +333,7 @@ namespace PandA.Net
             {
                 if (str.Contains("/access/basiclti/site/"))
                 {
-                    link = "https://panda.ecs.kyoto-u.ac.jp" + Regex.Match(str, "href=\"(.+?)\"").Groups[1].Value;
+                    link = PandAUrl + Regex.Match(str, "href=\"(.+?)\"").Groups[1].Value;
                     break;
                 }
             }

@@ -16,6 +16,8 @@ using System.Windows.Forms;
 
 namespace PandA.Plugins
 {
+    using Assignment = PandA.Plugins.Data.Assignment;
+
     internal static class PluginManager
     {
         const string PLUGIN_DLL = "./PandAforWin.Plugins.dll";

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using PandA.Assignment;
 using PandA.Config;
-using PandA.Resources;
 using PandA.Utils;
 using PandA.Api.Assignment;
 
@@ -57,7 +56,7 @@ namespace PandA.Reminder {
 
 			DebugAssist.DebugPrint($"Adding reminder: {lecture}::{assignment} ({guid})");
 
-			if (remindTime == RemindTime.NoMessage) {
+			if (remindTime == RemindTime.None) {
 				return true;
 			}
 			//set reminder time

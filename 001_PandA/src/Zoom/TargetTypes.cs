@@ -1,8 +1,5 @@
 using System.Net.Http;
 using System.Management;
-using PandA.Net.Api;
-using PandA.Net.Api.Events;
-using PandA.Net.Api.Zoom;
 using PandA.Utils;
 
 namespace PandA.Zoom

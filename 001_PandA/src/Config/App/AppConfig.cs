@@ -15,6 +15,12 @@ namespace PandA.Config.App
         [XmlElement("credential")]
         public Credential Credential { get; set; }
 
+        [XmlElement("lms-url")]
+        public string LmsUrl { get; set; }
+
+        [XmlElement("login-url")]
+        public string LoginServerUrl { get; set; }
+
         [XmlElement("webhook")]
         public string WebhookUrl { get; set; }
 

@@ -10,7 +10,7 @@ namespace PandA.Controls.Announcements
     {
         private readonly DataGridView table;
 
-        internal AnnouncementsForm(Announcements announcements)
+        internal AnnouncementsForm(Announcement.Announcements announcements)
         {
             MinimumSize = new Size(450, 620);
             Size = MinimumSize;

@@ -127,7 +127,7 @@ namespace PandA.Controls.Assignments
             DataGridViewTextBoxColumn column_remainTime = new DataGridViewTextBoxColumn()
             {
                 Name = "残り時間",
-                DataPropertyName = nameof(Assignment.RemainTime),
+                DataPropertyName = nameof(AssignmentTableRow.RemainTime),
                 Width = WIDTH_REMAIN,
                 ValueType = typeof(RemainItem),
                 ReadOnly = true,
@@ -495,7 +495,7 @@ namespace PandA.Controls.Assignments
                     continue;
                 }
                 AssignmentSortColumn = column.Index;
-                AssignmentSortOrder = (App.SortOrder)(byte)sortOrder;
+                AssignmentSortOrder = (Config.App.SortOrder)(byte)sortOrder;
             }
         }
 
@@ -601,6 +601,8 @@ namespace PandA.Controls.Assignments
             lock (tableLock)
             {
                 Kernel.BeginControlUpdate(this);
+                // Mono raises CellValueChanged for each cell that Rows.Add fills.
+                assignmentTable.CellValueChanged -= CellValueChanged;
 
                 try
                 {
@@ -615,6 +617,7 @@ namespace PandA.Controls.Assignments
                     assignmentTable.Rows.Add(a.Submitted, a.Name, a.Lecture, a.DueTime.ToLocalTime(), new RemainItem(remainItem), (int)a.Remind, a.Comment, new InternalAssignmentItem(a.Guid, a.IsUserAssigned));
                 }
 
+                assignmentTable.CellValueChanged += CellValueChanged;
                 Sort();
                 ApplyFilter();
 

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.WindowsAPICodePack.Dialogs;
 namespace PandA.Controls.Resource
 {
     internal sealed class ContentsForm : Form
@@ -98,9 +97,9 @@ namespace PandA.Controls.Resource
         {
             IEnumerable<ResourceFile> list = table.Rows.Cast<DataGridViewRow>().Where(row => (bool)row.Cells[0].Value).Select(row => (ResourceFile)row.Cells[6].Value);
             if (!list.Any()) return;
-            using CommonOpenFileDialog cfd = new() { Title = "フォルダを選択", IsFolderPicker = true, Multiselect = false, EnsureFileExists = false };
-            if (cfd.ShowDialog() != CommonFileDialogResult.Ok) return;
-            string dstDir = cfd.FileName;
+            using FolderBrowserDialog cfd = new() { Description = "フォルダを選択" };
+            if (cfd.ShowDialog() != DialogResult.OK) return;
+            string dstDir = cfd.SelectedPath;
             if (!System.IO.Directory.Exists(dstDir)) System.IO.Directory.CreateDirectory(dstDir);
             new Thread(async () =>
             {

@@ -34,7 +34,7 @@ namespace PandA.Controls.Scores
                         if (sortOrder != SortOrder.None)
                         {
                             ConfigManager.ScoreSortColumn = column.Index;
-                            ConfigManager.ScoreSortOrder = (App.SortOrder)(byte)sortOrder;
+                            ConfigManager.ScoreSortOrder = (Config.App.SortOrder)(byte)sortOrder;
                         }
                     }
                 };

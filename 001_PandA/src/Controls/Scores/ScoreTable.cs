@@ -14,7 +14,7 @@ namespace PandA.Controls.Scores
     using System.Windows.Forms;
     using PandA.Config;
     using PandA.Net;
-    using PandA.Scores;
+    using PandA.Score;
     using PandA.Utils;
 
     [DesignerCategory("Code")]

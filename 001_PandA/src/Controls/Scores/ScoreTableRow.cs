@@ -7,7 +7,7 @@ namespace PandA.Controls.Scores
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
-    using PandA.Scores;
+    using PandA.Score;
 
     internal sealed class ScoreTableRow : TableRow
     {

@@ -1,6 +1,4 @@
 using PandA.Utils;
-using DCombinator = PandA.Net.Dom.Css.Combinator;
-using DSelector = PandA.Net.Dom.Css.Selector;
 
 namespace PandA.Net.HtmlBuilders.Css
 {
