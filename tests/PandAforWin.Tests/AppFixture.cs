@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PandA.Config;
+using LmsServer;
 using PandA.Controls;
 using Xunit;
 
@@ -19,6 +20,9 @@ public sealed class AppFixture : IDisposable
 
   private readonly SynchronizationContext ui;
 
+  /// <summary>The LMS stand-in the program talks to, with the data that TestData.Make gives.</summary>
+  internal Server Server { get; } = new(TestData.FreePort(), TestData.Make());
+
   public AppFixture()
   {
     Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
@@ -28,7 +32,7 @@ public sealed class AppFixture : IDisposable
 
     var config = new Configuration();
     config.AppConfig.Credential = new Credential("alice", "alice-pw");
-    config.AppConfig.LmsUrl = config.AppConfig.LoginServerUrl = "http://127.0.0.1:1";
+    config.AppConfig.LmsUrl = config.AppConfig.LoginServerUrl = Server.Url;
     config.Save();
 
     using var ready = new ManualResetEventSlim();
@@ -68,7 +72,11 @@ public sealed class AppFixture : IDisposable
 
   internal void Ui(Action action) => Ui(() => { action(); return 0; });
 
-  public void Dispose() => ui.Send(_ => Application.ExitThread(), null);
+  public void Dispose()
+  {
+    ui.Send(_ => Application.ExitThread(), null);
+    Server.Dispose();
+  }
 }
 
 [CollectionDefinition("App")]

@@ -93,7 +93,7 @@ public sealed class Lecture
     {
       Lecture lecture = assignment.Lecture;
       LectureNames[lecture.Id] = lecture.Name!;
-      _lectureTime[lecture.Id] = lecture.Time!;
+      if (lecture.Time != null) _lectureTime[lecture.Id] = lecture.Time;
     }
   }
 

@@ -53,11 +53,18 @@ public class LecturePeriod
     set => TermInfo.Year = value;
   }
 
-  [XmlAttribute("term")]
+  [XmlIgnore]
   internal Config.SerializableEnum<Terms> Term
   {
     get => TermInfo.Term;
     set => TermInfo.Term = value;
+  }
+
+  [XmlAttribute("term")]
+  public string TermStr
+  {
+    get => Term.Value;
+    set => Term = new Config.SerializableEnum<Terms> { Value = value };
   }
 
   [XmlIgnore]

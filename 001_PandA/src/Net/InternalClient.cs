@@ -1,8 +1,8 @@
 /*
  * Wraps one HttpClient for all requests, so cookies received from the server are kept and sent on
  * later calls. Each overload mirrors an HttpClient method. Unless addTime is false, a random hex
- * value is appended as a "time" query, which makes every URL distinct and sidesteps cached
- * responses.
+ * value is appended as a "time" query parameter (after the URL's own query, if any), which makes
+ * every URL distinct and sidesteps cached responses.
  */
 using System.Net.Http.Headers;
 using System.Threading;
@@ -44,37 +44,37 @@ internal sealed class InternalClient
   {
     // For example, "/portal" becomes "/portal?time=" followed by the uppercase hex form of the
     // next 64-bit random number.
-    if (addTime) url += "?time=" + prng.NextUInt64().ToString("X");
+    if (addTime) url += (url.Contains("?") ? "&time=" : "?time=") + prng.NextUInt64().ToString("X");
     return client.GetAsync(url);
   }
 
   internal Task<HttpResponseMessage> GetAsync(string url, HttpCompletionOption completionOption, bool addTime = true)
   {
-    if (addTime) url += "?time=" + prng.NextUInt64().ToString("X");
+    if (addTime) url += (url.Contains("?") ? "&time=" : "?time=") + prng.NextUInt64().ToString("X");
     return client.GetAsync(url, completionOption);
   }
 
   internal Task<HttpResponseMessage> GetAsync(string url, CancellationToken token, bool addTime = true)
   {
-    if (addTime) url += "?time=" + prng.NextUInt64().ToString("X");
+    if (addTime) url += (url.Contains("?") ? "&time=" : "?time=") + prng.NextUInt64().ToString("X");
     return client.GetAsync(url, token);
   }
 
   internal Task<HttpResponseMessage> GetAsync(string url, HttpCompletionOption completionOption, CancellationToken token, bool addTime = true)
   {
-    if (addTime) url += "?time=" + prng.NextUInt64().ToString("X");
+    if (addTime) url += (url.Contains("?") ? "&time=" : "?time=") + prng.NextUInt64().ToString("X");
     return client.GetAsync(url, completionOption, token);
   }
 
   internal Task<HttpResponseMessage> PostAsync(string url, HttpContent content, bool addTime = true)
   {
-    if (addTime) url += "?time=" + prng.NextUInt64().ToString("X");
+    if (addTime) url += (url.Contains("?") ? "&time=" : "?time=") + prng.NextUInt64().ToString("X");
     return client.PostAsync(url, content);
   }
 
   internal Task<HttpResponseMessage> PostAsync(string url, HttpContent content, CancellationToken token, bool addTime = true)
   {
-    if (addTime) url += "?time=" + prng.NextUInt64().ToString("X");
+    if (addTime) url += (url.Contains("?") ? "&time=" : "?time=") + prng.NextUInt64().ToString("X");
     return client.PostAsync(url, content, token);
   }
 }

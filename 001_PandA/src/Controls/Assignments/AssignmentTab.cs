@@ -627,7 +627,9 @@ namespace PandA.Controls.Assignments
 
         private void UpdateTable(object sender, EventArgs e)
         {
-            Invoke(new Action(UpdateTable));
+            // Invoke needs a window handle, which the hidden main window does not have before it is first shown.
+            if (InvokeRequired) Invoke(new Action(UpdateTable));
+            else UpdateTable();
         }
 
         public void UpdatePage() => Client.GetAssignments();
