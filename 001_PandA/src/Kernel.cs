@@ -155,6 +155,9 @@ internal static class Kernel
     /// </summary>
     private static void Start()
     {
+        // Mono installs no WinForms synchronization context before the message loop runs; without it
+        // the continuations of the fetches started below would leave the UI thread.
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         Client.Credential = ConfigManager.Credential;
         Lecture.MakeListFromAssignment();
         toolTip = new ToolTip();

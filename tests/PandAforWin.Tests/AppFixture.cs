@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -52,7 +53,51 @@ public sealed class AppFixture : IDisposable
     thread.Start();
     Assert.True(ready.Wait(TimeSpan.FromSeconds(60)), "the program did not start");
     ui = context;
+    Eventually(() => ConfigManager.Assignments[new Guid(TestData.Report)] != null);
   }
+
+  internal static T Field<T>(object target, string name, Type type = null) =>
+    (T)(type ?? target.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(target);
+
+  internal TaskTrayIcon Tray => Field<TaskTrayIcon>(null, "notifyIcon", typeof(Kernel));
+
+  internal NotifyIcon TrayIcon => Field<NotifyIcon>(Tray, "_base");
+
+  /// <summary>Waits until the condition holds, failing after the timeout.</summary>
+  internal static void Eventually(Func<bool> condition, int seconds = 20)
+  {
+    var end = DateTime.Now.AddSeconds(seconds);
+    while (!condition())
+    {
+      Assert.True(DateTime.Now < end, "the condition did not come true in time");
+      Thread.Sleep(100);
+    }
+  }
+
+  /// <summary>
+  /// Answers the next modal dialog (a MessageBox or a form shown with ShowDialog) with the result,
+  /// and gives its caption and the texts of its controls.
+  /// </summary>
+  internal static System.Threading.Tasks.Task<string> Answer(DialogResult result, Action<Form> fill = null) => System.Threading.Tasks.Task.Run(() =>
+  {
+    for (var i = 0; i < 300; i++)
+    {
+      Thread.Sleep(50);
+      Form form = null;
+      try { form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible); }
+      catch (InvalidOperationException) { }
+      if (form == null) continue;
+      string text = null;
+      form.Invoke(new Action(() =>
+      {
+        fill?.Invoke(form);
+        text = form.Text;
+        form.DialogResult = result;
+      }));
+      return text;
+    }
+    return null;
+  });
 
   internal MainForm MainForm => (MainForm)typeof(Kernel).GetField("mainForm", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 

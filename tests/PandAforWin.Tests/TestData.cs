@@ -12,7 +12,7 @@ internal static class TestData
   internal const string Site1 = "2026-110-0001-000", Site2 = "2026-110-0002-000", Site3 = "2026-110-0003-000";
   internal static readonly string Report = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a01", Exercise = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a02", Program = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a03";
 
-  internal static string Term(string day, int period)
+  internal static string Term(string day, string period)
   {
     var now = DateTime.Now;
     var year = now.Month < 4 ? now.Year - 1 : now.Year;
@@ -21,13 +21,14 @@ internal static class TestData
 
   internal static Data Make() => new()
   {
-    Users = [new User { Username = "alice", Password = "alice-pw", Sites = [Site1, Site2, Site3, "2026-999-0005-000"], Submissions = new() { [Exercise] = "提出日時 2026/12/01" } }],
+    Users = [new User { Username = "alice", Password = "alice-pw", Sites = [Site1, Site2, Site3, "2026-999-0005-000", "2025-110-0006-000"], Submissions = new() { [Exercise] = "提出日時 2026/12/01" } }],
     Sites =
     [
-      new Site { Id = Site1, Title = Term("月", 1) + "情報学基礎" },
-      new Site { Id = Site2, Title = Term("水", 3) + "線形代数" },
-      new Site { Id = Site3, Title = Term("金", 5) + "プログラミング演習" },
+      new Site { Id = Site1, Title = Term("月", "1") + "情報学基礎" },
+      new Site { Id = Site2, Title = Term("水", "3") + "線形代数" },
+      new Site { Id = Site3, Title = Term("金", "５") + "プログラミング演習" },
       new Site { Id = "2026-999-0005-000", Title = "学生便覧 & お知らせ" },
+      new Site { Id = "2025-110-0006-000", Title = "[2025前期火2]統計学" },
     ],
     Assignments =
     [
