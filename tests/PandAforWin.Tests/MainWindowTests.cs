@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using LmsServer;
+using PandA.Config;
+using PandA.Net;
+using Xunit;
+
+namespace PandA.Tests;
+
+[Collection("App")]
+public class MainWindowTests(AppFixture app)
+{
+  private ToolStripMenuItem Menu(params string[] path) => app.Ui(() =>
+  {
+    var items = app.MainForm.Controls.OfType<MenuStrip>().Single().Items;
+    ToolStripMenuItem item = null;
+    foreach (var text in path)
+    {
+      item = items.OfType<ToolStripMenuItem>().Single(i => i.Text.StartsWith(text));
+      items = item.DropDownItems;
+    }
+    return item;
+  });
+
+  [Fact]
+  public void CloseHidesTheWindowAndTheProgramGoesOn()
+  {
+    app.Ui(() => Kernel.ShowMainForm());
+    Assert.True(app.Ui(() => app.MainForm.Visible));
+    app.Ui(() => Menu("ファイル", "閉じる").PerformClick());
+    Assert.False(app.Ui(() => app.MainForm.Visible));
+    Assert.False(app.Ui(() => app.MainForm.IsDisposed));
+  }
+
+  [Fact]
+  public void DeletingAssignmentDataClearsThenFetchesAgain()
+  {
+    var guid = new Guid(TestData.Report);
+    app.Ui(() => ConfigManager.UpdateAssignmentInfo(guid, true, Assignment.RemindTime.H1, "メモ"));
+    var dialog = AppFixture.Answer(DialogResult.OK);
+    app.Ui(() => Menu("ツール", "データ削除", "課題情報削除").PerformClick());
+    Assert.Equal("PandA for Win", dialog.Result);
+    AppFixture.Eventually(() => ConfigManager.Assignments.Count(a => !a.IsUserAssigned) == 3);
+    Assert.Equal((false, null), (ConfigManager.Assignments[guid].Submitted, ConfigManager.Assignments[guid].Comment));
+  }
+
+  [Fact]
+  public void VersionInformationShowsTheVersion()
+  {
+    var dialog = AppFixture.Answer(DialogResult.OK);
+    app.Ui(() => Menu("ヘルプ", "バージョン情報").PerformClick());
+    Assert.Equal("PandA for Win", dialog.Result);
+  }
+
+  [Fact]
+  public void AutoReloadFetchesAgainAtTheInterval()
+  {
+    var guid = Guid.NewGuid();
+    app.Server.Data.Assignments.Add(new Item { Id = guid.ToString(), Site = TestData.Site3, Title = "自動取得", Due = DateTime.UtcNow.AddDays(5) });
+    var timer = AppFixture.Field<System.Timers.Timer>(null, "timer", typeof(AutoReloadManager));
+    var interval = timer.Interval;
+    timer.Interval = 300;
+    AppFixture.Eventually(() => ConfigManager.Assignments[guid] != null);
+    timer.Interval = interval;
+    app.Ui(() => ConfigManager.DeleteAssignment(guid));
+    app.Server.Data.Assignments.RemoveAll(a => a.Id == guid.ToString());
+  }
+}
