@@ -162,6 +162,8 @@ internal static class Kernel
         Lecture.MakeListFromAssignment();
         toolTip = new ToolTip();
         notifyIcon = new TaskTrayIcon();
+        // Under Mono a tray icon still shown when Environment.Exit runs keeps the process from ending.
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => notifyIcon.Hide();
         AutoReloadManager.Start();
         mainForm = new MainForm();
         // Running without a form keeps the process alive while the main window is hidden; the loop
