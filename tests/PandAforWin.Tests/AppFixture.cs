@@ -59,6 +59,9 @@ public sealed class AppFixture : IDisposable
   internal static T Field<T>(object target, string name, Type type = null) =>
     (T)(type ?? target.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(target);
 
+  internal static object Method(object target, string name, params object[] args) =>
+    target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
+
   internal TaskTrayIcon Tray => Field<TaskTrayIcon>(null, "notifyIcon", typeof(Kernel));
 
   internal NotifyIcon TrayIcon => Field<NotifyIcon>(Tray, "_base");
@@ -75,8 +78,8 @@ public sealed class AppFixture : IDisposable
   }
 
   /// <summary>
-  /// Answers the next modal dialog (a MessageBox or a form shown with ShowDialog) with the result,
-  /// and gives its caption and the texts of its controls.
+  /// Answers the next modal dialog (a MessageBox or a form shown with ShowDialog): fill works on it,
+  /// then it closes with the result (None: fill closes it). Gives its caption.
   /// </summary>
   internal static System.Threading.Tasks.Task<string> Answer(DialogResult result, Action<Form> fill = null) => System.Threading.Tasks.Task.Run(() =>
   {
@@ -90,9 +93,9 @@ public sealed class AppFixture : IDisposable
       string text = null;
       form.Invoke(new Action(() =>
       {
-        fill?.Invoke(form);
         text = form.Text;
-        form.DialogResult = result;
+        fill?.Invoke(form);
+        if (result != DialogResult.None) form.DialogResult = result;
       }));
       return text;
     }

@@ -41,7 +41,7 @@ public class MainWindowTests(AppFixture app)
     var dialog = AppFixture.Answer(DialogResult.OK);
     app.Ui(() => Menu("ツール", "データ削除", "課題情報削除").PerformClick());
     Assert.Equal("PandA for Win", dialog.Result);
-    AppFixture.Eventually(() => ConfigManager.Assignments.Count(a => !a.IsUserAssigned) == 3);
+    AppFixture.Eventually(() => ConfigManager.Assignments.Count(a => !a.IsUserAssigned) == app.Server.Data.Assignments.Count);
     Assert.Equal((false, null), (ConfigManager.Assignments[guid].Submitted, ConfigManager.Assignments[guid].Comment));
   }
 

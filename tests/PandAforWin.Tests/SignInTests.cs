@@ -58,7 +58,7 @@ public class SignInTests(AppFixture app)
       if (!process.Log.Contains("bytes downloaded.")) return false;
       try { config = new ConfigSerializer().Deserialize(new StringReader(File.ReadAllText(process.ConfigPath))); }
       catch (InvalidOperationException) { return false; }
-      return config.Assignments.Count == 3;
+      return config.Assignments.Count == app.Server.Data.Assignments.Count;
     });
     var again = config.Assignments.Single(a => a.Guid == guid);
     Assert.Equal((true, RemindTime.H1, "メモ", "alice"), (again.Submitted, again.Remind, again.Comment, config.AppConfig.Credential.Username));

@@ -10,7 +10,7 @@ namespace PandA.Tests;
 internal static class TestData
 {
   internal const string Site1 = "2026-110-0001-000", Site2 = "2026-110-0002-000", Site3 = "2026-110-0003-000";
-  internal static readonly string Report = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a01", Exercise = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a02", Program = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a03";
+  internal static readonly string Report = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a01", Exercise = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a02", Program = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a03", Statistics = "5f0c2a44-8a1e-4d7e-9a0b-2c9d1b7e0a05";
 
   internal static string Term(string day, string period)
   {
@@ -35,6 +35,7 @@ internal static class TestData
       new Item { Id = Report, Site = Site1, Title = "レポート1", Due = DateTime.UtcNow.AddDays(3), Instructions = "<p>A4で<b>2枚</b>以内。</p>" },
       new Item { Id = Exercise, Site = Site2, Title = "演習問題3", Due = DateTime.UtcNow.AddDays(10), Instructions = "<p>問1から問5まで。</p>" },
       new Item { Id = Program, Site = Site3, Title = "課題プログラム", Due = DateTime.UtcNow.AddDays(20), Instructions = "" },
+      new Item { Id = Statistics, Site = "2025-110-0006-000", Title = "統計レポート", Due = DateTime.UtcNow.AddDays(30), Instructions = "<p>前年度の課題</p>" },
     ],
     Gradebook =
     [

@@ -64,6 +64,8 @@ namespace PandA.Controls.Assignments
             assignmentTable.SortCompare += TableSortCompare;
             assignmentTable.CellValueChanged += CellValueChanged;
             assignmentTable.CellContentClick += CellContentClicked;
+            // Mono raises no CellContentClick for column headers: the sort is saved once it is done.
+            assignmentTable.Sorted += (sender, e) => CellContentClicked(sender, new DataGridViewCellEventArgs(0, -1));
             assignmentTable.CellContentDoubleClick += CellContentDoubleClicked;
 
             #region 提出

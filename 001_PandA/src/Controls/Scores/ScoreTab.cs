@@ -25,7 +25,10 @@ namespace PandA.Controls.Scores
             {
                 scoreTable = new DataGridView() { Top = 20, Left = 20, Size = new(800, 565), ScrollBars = ScrollBars.Both, AllowUserToAddRows = false, ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing, RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.DisableResizing, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill, RowHeadersWidth = 30, Parent = this };
                 scoreTable.SortCompare += TableSortCompare;
-                scoreTable.CellContentClick += (sender, e) =>
+                // Mono raises no CellContentClick for column headers: the sort is saved once it is done.
+                scoreTable.Sorted += (sender, e) => SaveSort(sender, new DataGridViewCellEventArgs(0, -1));
+                scoreTable.CellContentClick += SaveSort;
+                void SaveSort(object sender, DataGridViewCellEventArgs e)
                 {
                     if (e.RowIndex != -1) return;
                     foreach (DataGridViewColumn column in scoreTable.Columns)
@@ -37,7 +40,7 @@ namespace PandA.Controls.Scores
                             ConfigManager.ScoreSortOrder = (Config.App.SortOrder)(byte)sortOrder;
                         }
                     }
-                };
+                }
 
                 DataGridViewTextBoxColumn column1 = new() { Name = "タイトル", ReadOnly = true }; scoreTable.Columns.Add(column1);
                 DataGridViewTextBoxColumn column2 = new() { Name = "科目", ReadOnly = true }; scoreTable.Columns.Add(column2);
