@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Builds the solution and starts PandA for Win under Mono, with an X system tray (trayer) so that the
 # tray icon can be clicked, and the LMS stand-in (stubs/LmsServer) on 127.0.0.1:$PANDA_PORT (8931) with
-# its sample data; the config file's lms-url and login-url point the app at it. Without a DISPLAY it
+# its sample data; the config file's lms-url and login-url point the app at it. Links go to the
+# browser stand-in (stubs/browser), which writes them to browser.log. Without a DISPLAY it
 # makes a virtual one with Xvfb.
 set -e
 cd "$(dirname "$0")"
@@ -10,6 +11,8 @@ if [ -z "$DISPLAY" ]; then
 fi
 dotnet build PandA.slnx -v q -nologo
 url="http://127.0.0.1:${PANDA_PORT:-8931}"
+# The browser stand-in: links the app opens are written to browser.log.
+export PATH="$PWD/stubs/browser:$PATH" PANDA_BROWSER_LOG="$PWD/browser.log"
 cfg="${XDG_CONFIG_HOME:-$HOME/.config}/PandAforWin/config.xml"
 if [ ! -f "$cfg" ]; then
   mkdir -p "$(dirname "$cfg")"

@@ -235,7 +235,10 @@ internal static class Kernel
     {
         try
         {
-            Process.Start(url);
+            // Mono's shell execute finds the desktop's URL opener (xdg-open) but does not start it,
+            // so there the URL goes to the opener directly.
+            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "\"" + url + "\"");
+            else Process.Start(url);
         }
         catch (Win32Exception ex)
         {

@@ -27,6 +27,11 @@ public sealed class AppFixture : IDisposable
   public AppFixture()
   {
     Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+    // The browser stand-in takes the links the program opens.
+    var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+    while (!Directory.Exists(Path.Combine(root.FullName, "stubs", "browser"))) root = root.Parent;
+    Environment.SetEnvironmentVariable("PATH", Path.Combine(root.FullName, "stubs", "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
+    Environment.SetEnvironmentVariable("PANDA_BROWSER_LOG", Path.Combine(ConfigHome, "browser.log"));
     Kernel.ExeName = "PandAforWin";
     Kernel.ProductName = "PandA for Win";
     Kernel.Version = typeof(Kernel).Assembly.GetName().Version;

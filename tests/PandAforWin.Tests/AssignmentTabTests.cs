@@ -210,7 +210,7 @@ public class AssignmentTabTests(AppFixture app)
       app.Ui(() => ConfigManager.UpdateAssignmentInfo(new Guid(id), false, RemindTime.H24, null));
   }
 
-  private static System.Collections.Generic.IEnumerable<Control> Walk(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Walk));
+  internal static System.Collections.Generic.IEnumerable<Control> Walk(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Walk));
 
   [Theory]
   [InlineData("線形", true)]
