@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Text.Json;
+using System.Windows.Forms;
+using PandA.Api.Assignment;
+using PandA.Assignment;
+using PandA.Config;
+using PandA.Controls;
+using PandA.Controls.Configs;
+using PandA.Lectures;
+using PandA.Net;
+using PandA.Reminder;
+using Xunit;
+
+namespace PandA.Tests;
+
+[Collection("App")]
+public class ReminderAndSettingsTests(AppFixture app)
+{
+  private static ConcurrentDictionary<Guid, ReminderItem> Reminders => AppFixture.Field<ConcurrentDictionary<Guid, ReminderItem>>(null, "reminders", typeof(RemindManager));
+
+  private ConfigTab Tab => AppFixture.Field<ConfigTab>(app.MainForm, "configTab");
+
+  private static Assignment.Assignment Make(string name, TimeSpan due, RemindTime remind) =>
+    new() { Guid = Guid.NewGuid(), IsUserAssigned = true, IsOpen = true, Name = name, Lecture = new Lecture("user", "自習"), DueTime = DateTime.UtcNow + due, Remind = remind };
+
+  [Fact]
+  public void DueReminderShowsBalloonAndPostsToEachWebhook()
+  {
+    app.Ui(() => ConfigManager.WebhookUrl = $"{app.Server.Url}/webhook; {app.Server.Url}/missing");
+    var before = app.Server.Webhooks.Count;
+    var assignment = Make("小論文", TimeSpan.FromHours(1) + TimeSpan.FromSeconds(1), RemindTime.H1);
+    app.Ui(() => ConfigManager.AddAssignment(assignment));
+    Assert.True(Reminders.ContainsKey(assignment.Guid));
+    var timer = AppFixture.Field<System.Timers.Timer>(null, "timer", typeof(RemindManager));
+    timer.Interval = 300;
+    try
+    {
+      AppFixture.Eventually(() => !Reminders.ContainsKey(assignment.Guid));
+      AppFixture.Eventually(() => app.Server.Webhooks.Count > before);
+      AppFixture.Eventually(() => app.Ui(() => app.TrayIcon.BalloonTipTitle) == "Webhook Error");
+    }
+    finally
+    {
+      timer.Interval = 20000;
+    }
+    Assert.Contains("/missing returned Forbidden", app.Ui(() => app.TrayIcon.BalloonTipText));
+    using var body = JsonDocument.Parse(app.Server.Webhooks.Last());
+    var sent = body.RootElement.GetProperty("assignments")[0];
+    Assert.Equal(("自習", "小論文", 1, "remind", "alice"), (sent.GetProperty("lecture").GetString(), sent.GetProperty("title").GetString(), sent.GetProperty("remain").GetInt32(),
+      body.RootElement.GetProperty("type").GetString(), body.RootElement.GetProperty("username").GetString()));
+    Assert.Equal((assignment.DueTime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds, sent.GetProperty("due").GetDouble(), 3);
+    Assert.Equal(Kernel.Version.Major, body.RootElement.GetProperty("version").GetProperty("major").GetInt32());
+    Assert.True(body.RootElement.GetProperty("nonce").GetUInt64() > 0);
+    app.Ui(() => { ConfigManager.WebhookUrl = ""; ConfigManager.DeleteAssignment(assignment.Guid); });
+  }
+
+  [Fact]
+  public void BalloonSaysWhatIsDue()
+  {
+    Assert.True(RemindManager.AddReminder(Guid.NewGuid(), "自習", "小論文", DateTime.UtcNow.AddHours(13), RemindTime.H12));
+    var item = Reminders.Values.Single(r => r.Message.StartsWith("小論文"));
+    Assert.Equal(("小論文: 締切12時間前", "自習"), (item.Message, item.Title));
+    Assert.InRange(item.TimeToRemind, DateTime.UtcNow.AddMinutes(59), DateTime.UtcNow.AddMinutes(61));
+    RemindManager.DeleteReminder(Reminders.Single(r => r.Value.Message.StartsWith("小論文")).Key);
+  }
+
+  [Fact]
+  public void PastOrNoReminderIsNotKept()
+  {
+    var guid = Guid.NewGuid();
+    Assert.False(RemindManager.AddReminder(guid, "自習", "過去", DateTime.UtcNow.AddMinutes(30), RemindTime.H1));
+    Assert.True(RemindManager.AddReminder(guid, "自習", "なし", DateTime.UtcNow.AddDays(3), RemindTime.None));
+    Assert.False(Reminders.ContainsKey(guid));
+  }
+
+  [Fact]
+  public void SubmittedDeletedOrChangedAssignmentChangesItsReminder()
+  {
+    var assignment = Make("演習", TimeSpan.FromDays(5), RemindTime.H24);
+    app.Ui(() => ConfigManager.AddAssignment(assignment));
+    app.Ui(() => ConfigManager.ChangeRemindTime(assignment.Guid, RemindTime.H48));
+    Assert.Equal(assignment.DueTime.AddHours(-48), Reminders[assignment.Guid].TimeToRemind);
+    app.Ui(() => ConfigManager.SetAssignmentSubmitted(assignment.Guid));
+    Assert.False(Reminders.ContainsKey(assignment.Guid));
+    var other = Make("別の演習", TimeSpan.FromDays(5), RemindTime.H24);
+    app.Ui(() => ConfigManager.AddAssignment(other));
+    app.Ui(() => ConfigManager.DeleteAssignment(other.Guid));
+    Assert.False(Reminders.ContainsKey(other.Guid));
+    app.Ui(() => ConfigManager.DeleteAssignment(assignment.Guid));
+  }
+
+  [Fact]
+  public void MaxCountLimitsTheTrayAndIsSaved()
+  {
+    var max = app.Ui(() => Tab.Controls.OfType<ExtendedNumericUpDown>().Single());
+    app.Ui(() => max.Value = 1);
+    Assert.Single(app.Ui(() => app.TrayIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Where(i => i.DropDownItems.Count > 0).ToList()));
+    Assert.Equal(1, Configuration.Load().AppConfig.MaxCount);
+    app.Ui(() => max.Value = 0);
+    Assert.Equal(ConfigManager.Assignments.Count(a => a.IsOpen && !a.Submitted), app.Ui(() => app.TrayIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Count(i => i.DropDownItems.Count > 0)));
+  }
+
+  [Fact]
+  public void DefaultRemindTimeGoesToNewAssignmentsAndIsSaved()
+  {
+    var combo = app.Ui(() => Tab.Controls.OfType<ComboBox>().Single(c => c.Top == 150));
+    app.Ui(() => combo.SelectedIndex = combo.Items.Cast<DefaultRemindTimeItem>().ToList().FindIndex(i => i.DefaultRemindTime == RemindTime.H48));
+    Assert.Equal(RemindTime.H48, new Assignment.Assignment().Remind);
+    Assert.Equal(RemindTime.H48, (RemindTime)Configuration.Load().AppConfig.DefaultRemindTime);
+    app.Ui(() => combo.SelectedIndex = combo.Items.Cast<DefaultRemindTimeItem>().ToList().FindIndex(i => i.DefaultRemindTime == RemindTime.H24));
+  }
+
+  [Fact]
+  public void AutoReloadIntervalChangesAtOnceAndIsSaved()
+  {
+    var combo = app.Ui(() => Tab.Controls.OfType<ComboBox>().Single(c => c.Top == 200));
+    var timer = AppFixture.Field<System.Timers.Timer>(null, "timer", typeof(AutoReloadManager));
+    var before = ConfigManager.AutoReload;
+    app.Ui(() => combo.SelectedIndex = combo.Items.Cast<AutoReloadItem>().ToList().FindIndex(i => i.AutoReloadType == AutoReloadType.H6));
+    Assert.Equal(6 * 60 * 60 * 1000, timer.Interval);
+    Assert.Equal(AutoReloadType.H6, (AutoReloadType)Configuration.Load().AppConfig.AutoReload);
+    app.Ui(() => combo.SelectedIndex = combo.Items.Cast<AutoReloadItem>().ToList().FindIndex(i => i.AutoReloadType == before));
+  }
+
+  [Fact]
+  public void WebhookUrlIsSavedWhenTypingStops()
+  {
+    var box = app.Ui(() => Tab.Controls.OfType<CustomTextBox>().Single());
+    app.Ui(() => box.Text = "http://127.0.0.1:9/hook");
+    Assert.NotEqual("http://127.0.0.1:9/hook", ConfigManager.WebhookUrl);
+    AppFixture.Eventually(() => ConfigManager.WebhookUrl == "http://127.0.0.1:9/hook");
+    Assert.Equal("http://127.0.0.1:9/hook", Configuration.Load().AppConfig.WebhookUrl);
+    app.Ui(() => ConfigManager.WebhookUrl = "");
+  }
+}
