@@ -2,7 +2,8 @@
 # Builds the solution and starts PandA for Win under Mono, with an X system tray (trayer) so that the
 # tray icon can be clicked, and the LMS stand-in (stubs/LmsServer) on 127.0.0.1:$PANDA_PORT (8931) with
 # its sample data; the config file's lms-url and login-url point the app at it. Links go to the
-# browser stand-in (stubs/browser), which writes them to browser.log. Without a DISPLAY it
+# browser stand-in (stubs/browser), which writes them to browser.log. The example plugin is loaded
+# from ./plugins; toasts are written to standard error as "[toast] ...". Without a DISPLAY it
 # makes a virtual one with Xvfb.
 set -e
 cd "$(dirname "$0")"
@@ -10,6 +11,9 @@ if [ -z "$DISPLAY" ]; then
   exec xvfb-run -a -s "-screen 0 1280x800x24" "$0" "$@"
 fi
 dotnet build PandA.slnx -v q -nologo
+# The example plugin goes to the app's ./plugins.
+mkdir -p 001_PandA/bin/Debug/net48/plugins
+cp 002_PandAPlugins/Example/bin/Debug/net48/PandAforWin.ExamplePlugin.dll 001_PandA/bin/Debug/net48/plugins/
 url="http://127.0.0.1:${PANDA_PORT:-8931}"
 # The browser stand-in: links the app opens are written to browser.log.
 export PATH="$PWD/stubs/browser:$PATH" PANDA_BROWSER_LOG="$PWD/browser.log"

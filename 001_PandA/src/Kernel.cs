@@ -165,6 +165,8 @@ internal static class Kernel
         // Under Mono a tray icon still shown when Environment.Exit runs keeps the process from ending.
         AppDomain.CurrentDomain.ProcessExit += (sender, e) => notifyIcon.Hide();
         AutoReloadManager.Start();
+        // Loads the plugins in ./plugins and starts their periodic tasks.
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Plugins.PluginManager).TypeHandle);
         mainForm = new MainForm();
         // Running without a form keeps the process alive while the main window is hidden; the loop
         // ends only on Application.Exit.

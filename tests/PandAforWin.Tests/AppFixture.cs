@@ -21,12 +21,20 @@ public sealed class AppFixture : IDisposable
 
   private readonly SynchronizationContext ui;
 
+  private readonly StringWriter toasts = new();
+
+  /// <summary>What the toast stand-in has written (standard error) since the start.</summary>
+  internal string Toasts => toasts.ToString();
+
   /// <summary>The LMS stand-in the program talks to, with the data that TestData.Make gives.</summary>
   internal Server Server { get; } = new(TestData.FreePort(), TestData.Make());
 
   public AppFixture()
   {
     Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+    // As run.sh starts it: in the exe's folder, beside ./plugins and ./PandAforWin.Plugins.dll.
+    Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+    Console.SetError(TextWriter.Synchronized(toasts));
     // The browser stand-in takes the links the program opens.
     var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
     while (!Directory.Exists(Path.Combine(root.FullName, "stubs", "browser"))) root = root.Parent;
@@ -66,6 +74,9 @@ public sealed class AppFixture : IDisposable
 
   internal static object Method(object target, string name, params object[] args) =>
     target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
+
+  internal static object Method(object target, string name, Type type) =>
+    type.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(target, [null, null]);
 
   internal TaskTrayIcon Tray => Field<TaskTrayIcon>(null, "notifyIcon", typeof(Kernel));
 

@@ -20,6 +20,14 @@ public class ReminderAndSettingsTests(AppFixture app)
 {
   private static ConcurrentDictionary<Guid, ReminderItem> Reminders => AppFixture.Field<ConcurrentDictionary<Guid, ReminderItem>>(null, "reminders", typeof(RemindManager));
 
+  /// <summary>The settings as a new start reads them from the config file (retried while a save is under way).</summary>
+  private static Config.App.AppConfig Stored()
+  {
+    Configuration config = null;
+    AppFixture.Eventually(() => (config = Configuration.Load()).AppConfig.Credential.Username == "alice");
+    return config.AppConfig;
+  }
+
   private ConfigTab Tab => AppFixture.Field<ConfigTab>(app.MainForm, "configTab");
 
   private static Assignment.Assignment Make(string name, TimeSpan due, RemindTime remind) =>
@@ -97,7 +105,7 @@ public class ReminderAndSettingsTests(AppFixture app)
     var max = app.Ui(() => Tab.Controls.OfType<ExtendedNumericUpDown>().Single());
     app.Ui(() => max.Value = 1);
     Assert.Single(app.Ui(() => app.TrayIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Where(i => i.DropDownItems.Count > 0).ToList()));
-    Assert.Equal(1, Configuration.Load().AppConfig.MaxCount);
+    Assert.Equal(1, Stored().MaxCount);
     app.Ui(() => max.Value = 0);
     Assert.Equal(ConfigManager.Assignments.Count(a => a.IsOpen && !a.Submitted), app.Ui(() => app.TrayIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Count(i => i.DropDownItems.Count > 0)));
   }
@@ -108,7 +116,7 @@ public class ReminderAndSettingsTests(AppFixture app)
     var combo = app.Ui(() => Tab.Controls.OfType<ComboBox>().Single(c => c.Top == 150));
     app.Ui(() => combo.SelectedIndex = combo.Items.Cast<DefaultRemindTimeItem>().ToList().FindIndex(i => i.DefaultRemindTime == RemindTime.H48));
     Assert.Equal(RemindTime.H48, new Assignment.Assignment().Remind);
-    Assert.Equal(RemindTime.H48, (RemindTime)Configuration.Load().AppConfig.DefaultRemindTime);
+    Assert.Equal(RemindTime.H48, (RemindTime)Stored().DefaultRemindTime);
     app.Ui(() => combo.SelectedIndex = combo.Items.Cast<DefaultRemindTimeItem>().ToList().FindIndex(i => i.DefaultRemindTime == RemindTime.H24));
   }
 
@@ -120,7 +128,7 @@ public class ReminderAndSettingsTests(AppFixture app)
     var before = ConfigManager.AutoReload;
     app.Ui(() => combo.SelectedIndex = combo.Items.Cast<AutoReloadItem>().ToList().FindIndex(i => i.AutoReloadType == AutoReloadType.H6));
     Assert.Equal(6 * 60 * 60 * 1000, timer.Interval);
-    Assert.Equal(AutoReloadType.H6, (AutoReloadType)Configuration.Load().AppConfig.AutoReload);
+    Assert.Equal(AutoReloadType.H6, (AutoReloadType)Stored().AutoReload);
     app.Ui(() => combo.SelectedIndex = combo.Items.Cast<AutoReloadItem>().ToList().FindIndex(i => i.AutoReloadType == before));
   }
 
@@ -131,7 +139,7 @@ public class ReminderAndSettingsTests(AppFixture app)
     app.Ui(() => box.Text = "http://127.0.0.1:9/hook");
     Assert.NotEqual("http://127.0.0.1:9/hook", ConfigManager.WebhookUrl);
     AppFixture.Eventually(() => ConfigManager.WebhookUrl == "http://127.0.0.1:9/hook");
-    Assert.Equal("http://127.0.0.1:9/hook", Configuration.Load().AppConfig.WebhookUrl);
+    Assert.Equal("http://127.0.0.1:9/hook", Stored().WebhookUrl);
     app.Ui(() => ConfigManager.WebhookUrl = "");
   }
 }

@@ -70,6 +70,11 @@ namespace PandA.Assignment
         [XmlElement("lecture")] public Lecture Lecture { get; set; }
 
         /// <summary>
+        /// 課題の授業名を取得します。
+        /// </summary>
+        public string LectureName => Lecture.Name;
+
+        /// <summary>
         /// 課題の提出受付締切日時を取得し、設定します。
         /// </summary>
         [XmlElement("due-time")] public DateTime DueTime { get; set; }

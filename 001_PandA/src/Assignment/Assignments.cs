@@ -45,6 +45,7 @@ namespace PandA.Assignment
         internal void Merge(Assignments newList)
         {
             Assignment old;
+            var added = new List<Assignment>();
             // 新しい課題のリストを追加
             foreach (var newAssignment in newList)
             {
@@ -56,8 +57,11 @@ namespace PandA.Assignment
                     newAssignment.Remind = old.Remind;
                     newAssignment.Comment = old.Comment;
                 }
+                else added.Add(newAssignment);
                 Add(newAssignment); // 課題を自動追加
             }
+            if (added.Count > 0)
+                Plugins.PluginManager.CallNewAssignmentNotifyers(added.Select(a => new Plugins.Data.Assignment(a.Submitted, a.Name, a.LectureName, a.DueTime)));
         }
 
         internal Assignment GetPressing(string lectureId) => this

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Timers;
 using System.Windows.Forms;
 
@@ -83,6 +84,7 @@ namespace PandA.Reminder {
 
 			if (shown.Count > 0) {
 				new AssignmentsObject(shown).PostAsync();
+				Plugins.PluginManager.CallAssignmentReminders(shown.Select(id => ConfigManager.Assignments[id]).Select(a => new Plugins.Data.Assignment(a.Submitted, a.Name, a.LectureName, a.DueTime)));
 			}
 
 			foreach (Guid id in shown) DeleteReminder(id);

@@ -54,7 +54,7 @@ namespace PandA.Controls.Resource
 
             foreach (ResourceFile file in files.Files)
             {
-                string typeStr = MimeType.FromMimeType(file.Type)?.ShortName ?? "その他";
+                string typeStr = MimeType.FromMimeType(file.Type, Plugins.PluginManager.CustomMimes)?.ShortName ?? "その他";
                 table.Rows.Add(true, file.Title, typeStr, new FileSizeItem(file.Size), file.Modified.ToLocalTime(), null, file);
             }
             SizeChanged += (sender, e) =>
@@ -78,7 +78,7 @@ namespace PandA.Controls.Resource
         {
             if (index < 0) return;
             ResourceFile file = (ResourceFile)table.Rows[index].Cells[6].Value;
-            string? mimeType = MimeType.FromMimeType(file.Type)?.FullName;
+            string? mimeType = MimeType.FromMimeType(file.Type, Plugins.PluginManager.CustomMimes)?.FullName;
             string filter = string.IsNullOrEmpty(mimeType) ? "すべてのファイル|*.*" : mimeType + "|*" + file.Extension + "|すべてのファイル|*.*";
             using SaveFileDialog sfd = new() { Title = "保存", FileName = file.Title, Filter = filter };
             if (sfd.ShowDialog() != DialogResult.OK) return;

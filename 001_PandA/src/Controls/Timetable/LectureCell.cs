@@ -34,7 +34,10 @@ namespace PandA.Controls.Timetable
 		}
 		internal void SetPressingColor(TimeSpan remain)
 		{
-			if (remain < day1) FlatAppearance.BorderColor = Color.Red; //  1日未満
+			// A plugin's colour for the level (0: under a day, 1: under five days, 2: under fourteen, 3: later) comes first.
+			var color = Plugins.PluginManager.BorderColorGetter?.Invoke(remain < day1 ? 0 : remain < day5 ? 1 : remain < day14 ? 2 : 3);
+			if (color.HasValue) FlatAppearance.BorderColor = color.Value;
+			else if (remain < day1) FlatAppearance.BorderColor = Color.Red; //  1日未満
 			else if (remain < day5) FlatAppearance.BorderColor = Color.Gold; //  1日以上5日未満
 			else if (remain < day14) FlatAppearance.BorderColor = Color.LimeGreen; //  5日以上14日未満
 			else FlatAppearance.BorderColor = Color.Black;
