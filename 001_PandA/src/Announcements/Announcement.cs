@@ -17,7 +17,7 @@ namespace PandA.Announcements {
             return new Announcement {
                 Title = json.EntityTitle,
                 Body = new HtmlContent (json.Body),
-                CreatedOn = TimeConverter.ToDateTime (json.CreatedOn, 1)
+                CreatedOn = TimeConverter.ToDateTime (json.CreatedOn)
             };
         }
     }

@@ -58,7 +58,7 @@ namespace PandA.Calendar
             {
                 Duration = jsonEvent.Duration,
                 Id = jsonEvent.EventId,
-                StartTime = TimeConverter.ToDateTime(jsonEvent.FirstTime),
+                StartTime = TimeConverter.ToDateTime(((System.Text.Json.JsonElement)jsonEvent.FirstTime["time"]).GetInt64()),
                 Lecture = new Lecture(jsonEvent.SiteId),
                 Title = jsonEvent.EntityTitle,
                 Type = CustomAttributeManager.ToEnum<EventType, JsonPropertyValueAttribute>(jsonEvent.Type)

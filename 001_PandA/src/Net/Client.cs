@@ -300,7 +300,7 @@ namespace PandA.Net
             {
                 if (!await Login())
                 {
-                    return new Announcements();
+                    return new Announcement.Announcements();
                 }
 
                 DebugPrint("Downloading an announcement list.");
@@ -314,7 +314,7 @@ namespace PandA.Net
                 loginSemaphore.Release();
                 DebugPrint("Released.");
             }
-            return (Announcements)Announcement.Json.JsonAnnouncements.FromJson(str);
+            return (Announcement.Announcements)Announcement.Json.JsonAnnouncements.FromJson(str);
         }
 
         internal static async Task<string> GetAssignmentsLink(string id) => await GetPandALink(id, "課題", "Assignments");

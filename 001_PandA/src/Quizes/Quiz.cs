@@ -55,10 +55,10 @@ namespace PandA.Quizes
       // default is null for this class, so the QuizCollection conversion can receive null entries.
       if( !Lecture.LectureNames.ContainsKey( quiz.OwnerSiteId ) ) return default;
 
-      // DueDate goes through TimeConverter with TimeConverter.Milli, because dueDate holds a long
-      // such as 1680987301000. LastModifiedDate is a string and uses the other overload.
+      // DueDate holds milliseconds as a long such as 1680987301000, which TimeConverter reads as
+      // such. LastModifiedDate is a string and uses the other overload.
       return new Quiz {
-        DueDate = TimeConverter.ToDateTime( quiz.DueDate, TimeConverter.Milli ),
+        DueDate = TimeConverter.ToDateTime( quiz.DueDate ),
         LastModifiedDate = TimeConverter.ToDateTime( quiz.LastModifiedDate ),
         Lecture = new Lecture( quiz.OwnerSiteId ),
         Title = quiz.EntityTitle,

@@ -11,6 +11,6 @@ namespace PandA.Announcements.Json {
         [JsonPropertyName("announcement_collection")]
         public List<JsonAnnouncement> Announcements { get; set; }
 
-        public static JsonAnnouncements FromJson (string json) => new Promise<string>(json).Then(s => Json.Deserialize<JsonAnnouncements>(s)).Except(default (JsonAnnouncements)).Value;
+        public static JsonAnnouncements FromJson (string json) => new Promise<string>(json).Then(s => System.Text.Json.JsonSerializer.Deserialize<JsonAnnouncements>(s)).Except(default (JsonAnnouncements)).Value;
     }
 }

@@ -13,6 +13,6 @@ namespace PandA.Calendar.Json
         [JsonPropertyName("calendar_collection")]
         public List<JsonCalendarEvent> Events { get; set; }
 
-        public static JsonCalendarEvents FromJson(string json) => new Promise<string>(json).Then(s => JsonSerializer.Deserialize<JsonCalendarEvents>(s, null)).Except(new JsonCalendarEvents()).Value;
+        public static JsonCalendarEvents FromJson(string json) => new Promise<string>(json).Then(s => JsonSerializer.Deserialize<JsonCalendarEvents>(s)).Except(new JsonCalendarEvents()).Value;
     }
 }

@@ -13,6 +13,6 @@ namespace PandA.Contents.Json
         [JsonPropertyName("content_collection")]
         public List<JsonContent> Contents { get; set; }
 
-        public static JsonContents FromJson(string json) => new Promise<string>(json).Then(s => JsonSerializer.Deserialize<JsonContents>(s, null)).Except((JsonContents)null).Value;
+        public static JsonContents FromJson(string json) => new Promise<string>(json).Then(s => JsonSerializer.Deserialize<JsonContents>(s)).Except((JsonContents)null).Value;
     }
 }

@@ -168,7 +168,7 @@ namespace PandA.Controls.Scores
             {
                 var rows = this.Rows;
                 _ = new Promise<DataGridViewRowCollection>(rows).Invoke(rows => rows.Clear());
-                foreach (var score in scores)
+                foreach (Score score in scores)
                 {
                     _ = this.Rows.Add(new ScoreTableRow(this, score));
                 }

@@ -50,7 +50,7 @@ namespace PandA.Net.HtmlBuilders.Css
 				str_builder = new StringBuilder(parents);
 				// The combinator is written as its DisplayRepresentationAttribute text, between
 				// the parent path and this selector.
-				CustomAttributeManager.Append<DisplayRepresentationAttribute>(str_builder, Combinator);
+				str_builder.Append(CustomAttributeManager.ToString<DisplayRepresentationAttribute>(Combinator));
 				str_builder.Append(Selector);
 			}
 			string id = str_builder.ToString();
