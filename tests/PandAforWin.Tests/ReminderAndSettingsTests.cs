@@ -24,7 +24,17 @@ public class ReminderAndSettingsTests(AppFixture app)
   private static Config.App.AppConfig Stored()
   {
     Configuration config = null;
-    AppFixture.Eventually(() => (config = Configuration.Load()).AppConfig.Credential.Username == "alice");
+    Exception error = null;
+    try
+    {
+      AppFixture.Eventually(() =>
+      {
+        try { config = new ConfigSerializer().Deserialize(new System.IO.StringReader(System.IO.File.ReadAllText(System.IO.Path.Combine(AppFixture.ConfigHome, "PandAforWin", "config.xml")))); }
+        catch (InvalidOperationException e) { error = e; return false; }
+        return true;
+      });
+    }
+    catch (Exception) when (error != null) { throw error; }
     return config.AppConfig;
   }
 
