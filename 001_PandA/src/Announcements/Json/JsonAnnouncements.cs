@@ -1,4 +1,3 @@
-using Json = System.Text.Json.JsonSerializer;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 using PandA.Utils;
