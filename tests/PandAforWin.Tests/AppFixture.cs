@@ -78,6 +78,19 @@ public sealed class AppFixture : IDisposable
   internal static object Method(object target, string name, Type type) =>
     type.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(target, [null, null]);
 
+  /// <summary>The main window's menu item at the path of texts (each the start of an item's text); call on the UI thread.</summary>
+  internal ToolStripMenuItem Menu(params string[] path)
+  {
+    var items = MainForm.Controls.OfType<MenuStrip>().Single().Items;
+    ToolStripMenuItem item = null;
+    foreach (var text in path)
+    {
+      item = items.OfType<ToolStripMenuItem>().Single(i => i.Text.StartsWith(text));
+      items = item.DropDownItems;
+    }
+    return item;
+  }
+
   internal TaskTrayIcon Tray => Field<TaskTrayIcon>(null, "notifyIcon", typeof(Kernel));
 
   internal NotifyIcon TrayIcon => Field<NotifyIcon>(Tray, "_base");

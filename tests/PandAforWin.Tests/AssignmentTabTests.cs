@@ -37,8 +37,7 @@ public class AssignmentTabTests(AppFixture app)
   private void Tool(string text) => app.Ui(() =>
   {
     app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab;
-    app.MainForm.Controls.OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>().Single(i => i.Text.StartsWith("ツール"))
-      .DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text.StartsWith(text)).PerformClick();
+    app.Menu("ツール", text).PerformClick();
   });
 
   [Fact]

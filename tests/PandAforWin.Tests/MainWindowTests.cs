@@ -11,24 +11,12 @@ namespace PandA.Tests;
 [Collection("App")]
 public class MainWindowTests(AppFixture app)
 {
-  private ToolStripMenuItem Menu(params string[] path) => app.Ui(() =>
-  {
-    var items = app.MainForm.Controls.OfType<MenuStrip>().Single().Items;
-    ToolStripMenuItem item = null;
-    foreach (var text in path)
-    {
-      item = items.OfType<ToolStripMenuItem>().Single(i => i.Text.StartsWith(text));
-      items = item.DropDownItems;
-    }
-    return item;
-  });
-
   [Fact]
   public void CloseHidesTheWindowAndTheProgramGoesOn()
   {
     app.Ui(() => Kernel.ShowMainForm());
     Assert.True(app.Ui(() => app.MainForm.Visible));
-    app.Ui(() => Menu("ファイル", "閉じる").PerformClick());
+    app.Ui(() => app.Menu("ファイル", "閉じる").PerformClick());
     Assert.False(app.Ui(() => app.MainForm.Visible));
     Assert.False(app.Ui(() => app.MainForm.IsDisposed));
   }
@@ -39,7 +27,7 @@ public class MainWindowTests(AppFixture app)
     var guid = new Guid(TestData.Report);
     app.Ui(() => ConfigManager.UpdateAssignmentInfo(guid, true, Assignment.RemindTime.H1, "メモ"));
     var dialog = AppFixture.Answer(DialogResult.OK);
-    app.Ui(() => Menu("ツール", "データ削除", "課題情報削除").PerformClick());
+    app.Ui(() => app.Menu("ツール", "データ削除", "課題情報削除").PerformClick());
     Assert.Equal("PandA for Win", dialog.Result);
     AppFixture.Eventually(() => ConfigManager.Assignments.Count(a => !a.IsUserAssigned) == app.Server.Data.Assignments.Count);
     Assert.Equal((false, null), (ConfigManager.Assignments[guid].Submitted, ConfigManager.Assignments[guid].Comment));
@@ -49,7 +37,7 @@ public class MainWindowTests(AppFixture app)
   public void VersionInformationShowsTheVersion()
   {
     var dialog = AppFixture.Answer(DialogResult.OK);
-    app.Ui(() => Menu("ヘルプ", "バージョン情報").PerformClick());
+    app.Ui(() => app.Menu("ヘルプ", "バージョン情報").PerformClick());
     Assert.Equal("PandA for Win", dialog.Result);
   }
 

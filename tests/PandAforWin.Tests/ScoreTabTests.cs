@@ -22,8 +22,7 @@ public class ScoreTabTests(AppFixture app)
     app.Ui(() =>
     {
       app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab;
-      app.MainForm.Controls.OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>().Single(i => i.Text.StartsWith("ツール"))
-        .DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text.StartsWith("更新")).PerformClick();
+      app.Menu("ツール", "更新").PerformClick();
     });
     AppFixture.Eventually(() => Rows(false).Length == 3);
   }

@@ -1,9 +1,8 @@
 /*
  * Brackets a stretch of work on a control. Construction turns the control's redrawing off through
  * Kernel.BeginControlUpdate. Terminate turns it back on through Kernel.EndControlUpdate, which
- * also repaints the control. The first send runs on the caller's
- * thread, while the ending step is marshalled through ControlExtensions.Invoke, which drops an
- * InvalidOperationException.
+ * also repaints the control. The first step runs on the caller's thread, while the ending step
+ * is marshalled through ControlExtensions.Invoke, which drops an InvalidOperationException.
  */
 namespace PandA.Controls
 {
