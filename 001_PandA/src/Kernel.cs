@@ -33,8 +33,6 @@ internal static class Kernel
     [DllImport("user32.dll")]
     private static extern IntPtr SendMessage(HandleRef hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
-    internal const string PANDA_URL = "https://panda.example/portal";
-
     internal const string HELP_URL = "https://help.example/panda-for-win/help.html";
 
     internal const string TWITTER_URL = "https://twitter.com/example_account";
@@ -258,7 +256,7 @@ internal static class Kernel
     }
 
     internal static void ShowPandA()
-        => OpenBrowser(PANDA_URL);
+        => OpenBrowser(Client.PandAUrl + "/portal");
 
     internal static void ShowPandA(object sender, EventArgs e)
         => ShowPandA();

@@ -69,10 +69,11 @@ internal sealed class AppProcess : IDisposable
     return false;
   }
 
-  /// <summary>Whether a window of the display has this title.</summary>
-  internal static bool HasWindow(string title) => Run("xwininfo", "-root -tree").Contains($"\"{title}\"");
+  /// <summary>Whether a window of the display that has this title is shown (mapped and viewable).</summary>
+  internal static bool HasWindow(string title) => Regex.Matches(Run("xwininfo", "-root -tree"), $"(0x[0-9a-f]+) \"{Regex.Escape(title)}\"").Cast<Match>()
+    .Any(window => Run("xwininfo", "-id " + window.Groups[1].Value).Contains("IsViewable"));
 
-  private static string Run(string file, string args)
+  internal static string Run(string file, string args)
   {
     using var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
     var output = p.StandardOutput.ReadToEnd();

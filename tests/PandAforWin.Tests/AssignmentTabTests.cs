@@ -34,6 +34,14 @@ public class AssignmentTabTests(AppFixture app)
     app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab;
   });
 
+  /// <summary>Clicks on the screen (xdotool) inside the table's cell, dx pixels from its left edge.</summary>
+  private void Click(int column, int row, int dx, string click = "click 1")
+  {
+    var cell = app.Ui(() => Table.RectangleToScreen(Table.GetCellDisplayRectangle(column, row, false)));
+    AppProcess.Run("xdotool", $"mousemove {cell.X + (dx < 0 ? cell.Width + dx : dx)} {cell.Y + cell.Height / 2} {click}");
+    System.Threading.Thread.Sleep(700);
+  }
+
   private void Tool(string text) => app.Ui(() =>
   {
     app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab;
@@ -96,14 +104,19 @@ public class AssignmentTabTests(AppFixture app)
   }
 
   [Fact]
-  public void SortIsSavedAndRestored()
+  public void ClickingRemainTimeHeaderSortsByTimeAndIsSavedAndRestored()
   {
-    app.Ui(() => Table.Sort(Table.Columns[3], System.ComponentModel.ListSortDirection.Descending));
-    Assert.Equal((3, Config.App.SortOrder.Descending), (ConfigManager.AssignmentSortColumn, ConfigManager.AssignmentSortOrder));
-    var titles = app.Ui(() => Table.Rows.Cast<DataGridViewRow>().Select(r => (DateTime)r.Cells[3].Value).ToList());
-    Assert.Equal(titles.OrderByDescending(t => t), titles);
-    var again = app.Ui(() => new AssignmentTab());
-    Assert.Equal(SortOrder.Descending, app.Ui(() => AppFixture.Field<DataGridView>(again, "assignmentTable").Columns[3].HeaderCell.SortGlyphDirection));
+    static TimeSpan[] Remains(DataGridView table) => table.Rows.Cast<DataGridViewRow>().Select(r => ((RemainItem)r.Cells[4].Value).Time).ToArray();
+    Show();
+    Click(4, -1, 10);
+    Assert.Equal(app.Ui(() => Remains(Table)).OrderBy(t => t), app.Ui(() => Remains(Table)));
+    Click(4, -1, 10);
+    Assert.Equal(app.Ui(() => Remains(Table)).OrderByDescending(t => t), app.Ui(() => Remains(Table)));
+    Assert.Equal((4, Config.App.SortOrder.Descending), (ConfigManager.AssignmentSortColumn, ConfigManager.AssignmentSortOrder));
+    var again = app.Ui(() => AppFixture.Field<DataGridView>(new AssignmentTab(), "assignmentTable"));
+    Assert.Equal(SortOrder.Descending, app.Ui(() => again.Columns[4].HeaderCell.SortGlyphDirection));
+    Assert.Equal(app.Ui(() => Remains(again)).OrderByDescending(t => t), app.Ui(() => Remains(again)));
+    app.Ui(() => app.MainForm.Close());
   }
 
   [Fact]
@@ -154,10 +167,6 @@ public class AssignmentTabTests(AppFixture app)
     app.Ui(() => row.Cells[6].Value = "メモ書き");
     Assert.Equal("メモ書き", ConfigManager.Assignments[guid].Comment);
     row = Row(TestData.Exercise);
-    app.Ui(() => row.Cells[5].Value = (int)RemindTime.H1);
-    Assert.Equal(RemindTime.H1, ConfigManager.Assignments[guid].Remind);
-    Assert.True(Reminders.ContainsKey(guid));
-    row = Row(TestData.Exercise);
     app.Ui(() => row.Cells[0].Value = true);
     Assert.True(ConfigManager.Assignments[guid].Submitted);
     Assert.False(Reminders.ContainsKey(guid));
@@ -165,10 +174,40 @@ public class AssignmentTabTests(AppFixture app)
   }
 
   [Fact]
+  public void PickingRemindTimeIsSavedAndOneAlreadyPastIsRefused()
+  {
+    var guid = new Guid(TestData.Exercise);
+    Show();
+    // A click on the cell starts editing it, one on its arrow opens the list below it (0, 1, 12, 24, 48, an item in
+    // 15 pixels), and a click on another cell commits the pick.
+    void Pick(string id, int item)
+    {
+      var row = app.Ui(() => Row(id).Index);
+      for (var i = 0; i < 3 && !app.Ui(() => Table.IsCurrentCellInEditMode && Table.CurrentCell.RowIndex == row); i++) Click(5, row, 20);
+      for (var i = 0; i < 3 && !app.Ui(() => ((ComboBox)Table.EditingControl).DroppedDown); i++) Click(5, row, -8);
+      var cell = app.Ui(() => Table.RectangleToScreen(Table.GetCellDisplayRectangle(5, row, false)));
+      AppProcess.Run("xdotool", $"mousemove {cell.X + 20} {cell.Bottom + 10 + 15 * item} click 1");
+      System.Threading.Thread.Sleep(700);
+      Click(1, row == 0 ? 1 : 0, 20);
+    }
+    Pick(TestData.Exercise, 4);
+    Assert.Equal(RemindTime.H48, ConfigManager.Assignments[guid].Remind);
+    Assert.Equal(ConfigManager.Assignments[guid].DueTime.AddHours(-48), Reminders[guid].TimeToRemind);
+
+    var soon = new Assignment.Assignment { Guid = Guid.NewGuid(), IsUserAssigned = true, IsOpen = true, Name = "すぐ締切", Lecture = new Lectures.Lecture("user", "自習"), DueTime = DateTime.UtcNow.AddHours(2), Remind = RemindTime.H1 };
+    app.Ui(() => ConfigManager.AddAssignment(soon));
+    var refused = AppFixture.Answer(DialogResult.OK);
+    Pick(soon.Guid.ToString(), 2);
+    Assert.Equal("PandA for Win", refused.Result);
+    Assert.Equal(RemindTime.H1, ConfigManager.Assignments[soon.Guid].Remind);
+    app.Ui(() => { ConfigManager.DeleteAssignment(soon.Guid); ConfigManager.UpdateAssignmentInfo(guid, false, RemindTime.H24, null); app.MainForm.Close(); });
+  }
+
+  [Fact]
   public void DoubleClickOnTitleOpensTimetableOnThatAssignment()
   {
-    var row = Row(TestData.Program);
-    app.Ui(() => AppFixture.Method(Table, "OnCellContentDoubleClick", new DataGridViewCellEventArgs(1, row.Index)));
+    Show();
+    Click(1, app.Ui(() => Row(TestData.Program).Index), 20, "click --repeat 2 --delay 80 1");
     var tabs = app.Ui(() => app.MainForm.Controls.OfType<TabControl>().Single());
     Assert.Equal("時間割", app.Ui(() => tabs.SelectedTab.Text));
     Assert.Contains(app.Ui(() => tabs.SelectedTab.Controls.OfType<GroupBox>().SelectMany(g => g.Controls.OfType<Label>()).Select(l => l.Text).ToList()), t => t == "課題プログラム");
@@ -179,6 +218,7 @@ public class AssignmentTabTests(AppFixture app)
   public void SaveAsCsvWritesVisibleRows()
   {
     var path = Path.Combine(AppFixture.ConfigHome, "assignments.csv");
+    app.Ui(() => ConfigManager.UpdateAssignmentInfo(new Guid(TestData.Report), false, RemindTime.H24, "p.3, p.4"));
     var dialog = AppFixture.Answer(DialogResult.None, form =>
     {
       Walk(form).OfType<ComboBox>().ElementAt(1).Text = path;
@@ -188,8 +228,9 @@ public class AssignmentTabTests(AppFixture app)
     var lines = File.ReadAllLines(path, Encoding.UTF8);
     Assert.Equal("提出,タイトル,科目,期限,残り時間,メモ", lines[0]);
     Assert.Equal(app.Ui(() => Table.Rows.Cast<DataGridViewRow>().Count(r => r.Visible)), lines.Length - 1);
-    Assert.Contains(lines, l => l.StartsWith("0,\"レポート1\",\"情報学基礎\","));
+    Assert.Contains(lines, l => l.StartsWith("0,\"レポート1\",\"情報学基礎\",") && l.EndsWith(",\"p.3, p.4\""));
     Assert.Equal("保存完了", app.Ui(() => app.TrayIcon.BalloonTipTitle));
+    app.Ui(() => ConfigManager.UpdateAssignmentInfo(new Guid(TestData.Report), false, RemindTime.H24, null));
   }
 
   [Fact]

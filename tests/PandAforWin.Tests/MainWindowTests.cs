@@ -12,13 +12,16 @@ namespace PandA.Tests;
 public class MainWindowTests(AppFixture app)
 {
   [Fact]
-  public void CloseHidesTheWindowAndTheProgramGoesOn()
+  public void CloseHidesTheWindowAndTheTrayShowsItAgain()
   {
     app.Ui(() => Kernel.ShowMainForm());
-    Assert.True(app.Ui(() => app.MainForm.Visible));
+    AppFixture.Eventually(() => AppProcess.HasWindow("PandA for Win"));
     app.Ui(() => app.Menu("ファイル", "閉じる").PerformClick());
-    Assert.False(app.Ui(() => app.MainForm.Visible));
-    Assert.False(app.Ui(() => app.MainForm.IsDisposed));
+    System.Threading.Thread.Sleep(1000);
+    Assert.False(AppProcess.HasWindow("PandA for Win"));
+    app.Ui(() => app.TrayIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "開く").PerformClick());
+    AppFixture.Eventually(() => AppProcess.HasWindow("PandA for Win"));
+    app.Ui(() => app.MainForm.Close());
   }
 
   [Fact]

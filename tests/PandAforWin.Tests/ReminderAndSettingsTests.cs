@@ -58,6 +58,8 @@ public class ReminderAndSettingsTests(AppFixture app)
       AppFixture.Eventually(() => !Reminders.ContainsKey(assignment.Guid));
       AppFixture.Eventually(() => app.Server.Webhooks.Count > before);
       AppFixture.Eventually(() => app.Ui(() => app.TrayIcon.BalloonTipTitle) == "Webhook Error");
+      // The balloons, shown from the reminder's timer thread and the webhook's, leave the screen after their time.
+      AppFixture.Eventually(() => !AppProcess.HasWindow("小論文: 締切1時間前") && !AppProcess.HasWindow($"{app.Server.Url}/missing returned Forbidden"), 10);
     }
     finally
     {
@@ -113,6 +115,12 @@ public class ReminderAndSettingsTests(AppFixture app)
   public void MaxCountLimitsTheTrayAndIsSaved()
   {
     var max = app.Ui(() => Tab.Controls.OfType<ExtendedNumericUpDown>().Single());
+    // The digits can be read on the screen, left of the up/down buttons: something dark lies there.
+    app.Ui(() => { Kernel.ShowMainForm(); app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab; });
+    var box = app.Ui(() => max.RectangleToScreen(new System.Drawing.Rectangle(3, 3, max.Width - 24, max.Height - 6)));
+    System.Threading.Thread.Sleep(700);
+    Assert.True(double.Parse(AppProcess.Run("import", $"-window root -crop {box.Width}x{box.Height}+{box.X}+{box.Y} -colorspace gray -format %[fx:minima] info:"), System.Globalization.CultureInfo.InvariantCulture) < 0.5);
+    app.Ui(() => app.MainForm.Close());
     app.Ui(() => max.Value = 1);
     Assert.Single(app.Ui(() => app.TrayIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Where(i => i.DropDownItems.Count > 0).ToList()));
     Assert.Equal(1, Stored().MaxCount);

@@ -24,6 +24,9 @@ public class TrayTests(AppFixture app)
     app.Ui(() => ConfigManager.MaxCount = 0);
     Assert.Equal($"PandA for Win: {Unsubmitted}件の未提出課題", app.Ui(() => app.TrayIcon.Text));
     Assert.Equal(["開く", "PandAを開く", "再読み込み", "再起動", "終了"], Items().Take(5).Select(i => i.Text));
+    app.Ui(() => Items()[1].PerformClick());
+    var log = System.IO.Path.Combine(AppFixture.ConfigHome, "browser.log");
+    AppFixture.Eventually(() => System.IO.File.Exists(log) && System.IO.File.ReadAllText(log).Contains(app.Server.Url + "/portal\n"));
     var report = ConfigManager.Assignments[new Guid(TestData.Report)];
     var item = Item(report.Guid);
     Assert.Equal(report.ToString(), item.Text);
@@ -49,15 +52,20 @@ public class TrayTests(AppFixture app)
   }
 
   [Fact]
-  public void DetailOpensTimetableTabOnThatAssignment()
+  public void DetailOpensTimetableTabOnThatAssignmentWithOrWithoutAPeriod()
   {
-    var guid = new Guid(TestData.Program);
-    app.Ui(() => Item(guid).DropDownItems[0].PerformClick());
+    var added = new Assignment.Assignment { Guid = Guid.NewGuid(), IsUserAssigned = true, IsOpen = true, Name = "自分の課題", Lecture = new Lecture("自習".GetHashCode().ToString("X"), "自習"), DueTime = DateTime.UtcNow.AddDays(2) };
+    app.Ui(() => ConfigManager.AddAssignment(added));
     var tabs = app.Ui(() => app.MainForm.Controls.OfType<TabControl>().Single());
-    Assert.True(app.Ui(() => app.MainForm.Visible));
-    Assert.Equal("時間割", app.Ui(() => tabs.SelectedTab.Text));
-    Assert.Contains(app.Ui(() => tabs.SelectedTab.Controls.OfType<GroupBox>().SelectMany(g => g.Controls.OfType<Label>()).Select(l => l.Text).ToList()), t => t == "課題プログラム");
-    app.Ui(() => app.MainForm.Close());
+    string Text(string label) => app.Ui(() => AppFixture.Field<Label>(tabs.SelectedTab, label).Text);
+    foreach (var (guid, lecture, period, name) in new[] { (new Guid(TestData.Program), "プログラミング演習", "金5", "課題プログラム"), (added.Guid, "自習", "", "自分の課題"), (new Guid(TestData.Intensive), "特論", "", "特論レポート") })
+    {
+      app.Ui(() => Item(guid).DropDownItems[0].PerformClick());
+      Assert.True(app.Ui(() => app.MainForm.Visible));
+      Assert.Equal("時間割", app.Ui(() => tabs.SelectedTab.Text));
+      Assert.Equal((lecture, period, name), (Text("lb_name"), Text("lb_period"), Text("lb_unsubmitted_name")));
+    }
+    app.Ui(() => { ConfigManager.DeleteAssignment(added.Guid); app.MainForm.Close(); });
   }
 
   [Fact]

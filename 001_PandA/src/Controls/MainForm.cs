@@ -328,8 +328,9 @@ internal class MainForm : Form
     }
     else
     {
-      Visible = false;
+      // Under Mono changing ShowInTaskbar re-creates the window and shows it: the window is hidden after it.
       ShowInTaskbar = false;
+      Visible = false;
       e.Cancel = true;
     }
   }

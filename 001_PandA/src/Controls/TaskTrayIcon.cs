@@ -11,6 +11,8 @@ namespace PandA.Controls
 	internal class TaskTrayIcon
 	{
 		private NotifyIcon _base;
+		// The UI thread's context: Kernel.Start makes the icon on that thread.
+		private readonly System.Threading.SynchronizationContext ui = System.Threading.SynchronizationContext.Current;
 		internal TaskTrayIcon()
 		{
 			_base = new()
@@ -181,6 +183,12 @@ namespace PandA.Controls
 		internal void Hide() => _base.Visible = false;
 		internal void ShowNotification(string text, string title, ToolTipIcon icon, EventHandler callback, int time)
 		{
+			// Under Mono a balloon is a window of the thread that shows it: one from a timer thread is never painted nor closed.
+			if (ui is not null && System.Threading.SynchronizationContext.Current != ui)
+			{
+				ui.Post(_ => ShowNotification(text, title, icon, callback, time), null);
+				return;
+			}
 			_base.BalloonTipText = text;
 			_base.BalloonTipTitle = title;
 			_base.BalloonTipIcon = icon;

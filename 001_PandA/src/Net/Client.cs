@@ -28,7 +28,7 @@ namespace PandA.Net
     internal static class Client
     {
         // The config file's lms-url and login-url settings replace these two base addresses.
-        private static readonly string PandAUrl = ConfigManager.LmsUrl ?? "https://panda.ecs.kyoto-u.ac.jp";
+        internal static readonly string PandAUrl = ConfigManager.LmsUrl ?? "https://panda.ecs.kyoto-u.ac.jp";
         private static readonly string CasUrl = ConfigManager.LoginServerUrl ?? "https://cas.ecs.kyoto-u.ac.jp";
 
         private static readonly string LogoutUrl = PandAUrl + "/portal/logout";

@@ -64,9 +64,14 @@ namespace PandA.Controls.Assignments
             assignmentTable.SortCompare += TableSortCompare;
             assignmentTable.CellValueChanged += CellValueChanged;
             assignmentTable.CellContentClick += CellContentClicked;
+            bool mono = Environment.OSVersion.Platform == PlatformID.Unix;
+            // Mono raises no SortCompare and orders 残り時間 by its text: the rows are put in TableSortCompare's order.
+            assignmentTable.Sorted += (sender, e) => { if (mono && assignmentTable.SortedColumn?.Index == 4) SortByRemainTime(); };
             // Mono raises no CellContentClick for column headers: the sort is saved once it is done.
             assignmentTable.Sorted += (sender, e) => CellContentClicked(sender, new DataGridViewCellEventArgs(0, -1));
             assignmentTable.CellContentDoubleClick += CellContentDoubleClicked;
+            // Mono raises no CellContentDoubleClick for a text cell.
+            if (mono) assignmentTable.CellDoubleClick += CellContentDoubleClicked;
 
             #region 提出
 
@@ -162,6 +167,15 @@ namespace PandA.Controls.Assignments
                 DataSource = remindTable,
             };
             column_remind.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+            if (mono)
+            {
+                // Mono's combo cell shows and commits the text of its items, not a DataSource's DisplayMember and
+                // ValueMember: there the items are the values. It also commits an empty text when it first
+                // makes its editing control; that error leaves the value as it was.
+                column_remind.DataSource = null;
+                column_remind.Items.AddRange(remindTable.Rows.Cast<DataRow>().Select(row => row["value"].ToString()).ToArray());
+                assignmentTable.DataError += (sender, e) => { };
+            }
             assignmentTable.Columns.Add(column_remind);
 
             #endregion
@@ -460,6 +474,14 @@ namespace PandA.Controls.Assignments
             e.Handled = true;
         }
 
+        private void SortByRemainTime()
+        {
+            var rows = assignmentTable.Rows.Cast<DataGridViewRow>().OrderBy(row => ((RemainItem)row.Cells[4].Value).Time).ToArray();
+            if (assignmentTable.SortOrder == SortOrder.Descending) Array.Reverse(rows);
+            assignmentTable.Rows.Clear();
+            assignmentTable.Rows.AddRange(rows);
+        }
+
         private void CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             DataGridViewRow row = assignmentTable.Rows[e.RowIndex];
@@ -682,7 +704,7 @@ namespace PandA.Controls.Assignments
 
                             string comment = row.Cells[6].Value?.ToString() ?? string.Empty;
 
-                            csv.AddRow(submitted, $"\"{name}\"", $"\"{lecture}\"", dueTime, remainTime, comment);
+                            csv.AddRow(submitted, $"\"{name}\"", $"\"{lecture}\"", dueTime, remainTime, $"\"{comment}\"");
                         }
 
                         Kernel.ShowNotification(sfd.FileName, "保存完了", ToolTipIcon.Info, 3 * 1000);

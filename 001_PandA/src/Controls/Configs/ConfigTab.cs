@@ -40,7 +40,8 @@ namespace PandA.Controls.Configs
 				Minimum = 0,
 				Maximum = int.MaxValue,
 				Value = ConfigManager.MaxCount,
-				TextAlign = HorizontalAlignment.Right,
+				// Under Mono right-aligned text lies under the up/down buttons.
+				TextAlign = Environment.OSVersion.Platform == PlatformID.Unix ? HorizontalAlignment.Left : HorizontalAlignment.Right,
 				Increment = 1,
 				ScrollIncrement = 1,
 				Size = new System.Drawing.Size(70, 25),

@@ -221,11 +221,12 @@ namespace PandA.Controls.Timetable
 
             open_assignment.Enabled = open_announcements.Enabled = open_resouces.Enabled = open_zoom.Enabled = true;
 
-            var name = Lecture.LectureNames[id];
-            var time = Lecture.LectureTime[id];
+            // A lecture without a timetable period (added by the user, or an intensive course) is not in the tables.
+            var name = Lecture.LectureNames.TryGetValue(id, out var lectureName) ? lectureName : ConfigManager.Assignments.First(assignment => assignment.Lecture.Id == id).Lecture.Name;
+            Lecture.LectureTime.TryGetValue(id, out var time);
 
             lb_name.Text = name;
-            lb_period.Text = time.ToString();
+            lb_period.Text = time?.ToString();
 
             unsubmittedList = ConfigManager.Assignments.Where(assignment => assignment.Lecture.Id == id).Where(assignment => !assignment.Submitted).OrderBy(assignment => assignment.DueTime).ToList();
             if (unsubmittedList.Count > 0)
@@ -245,7 +246,7 @@ namespace PandA.Controls.Timetable
             lb_unsubmitted_name.Text = assignment.Name;
             lb_unsubmitted_due.Text = assignment.DueTime.ToLocalTime().ToString();
             lb_unsubmitted_remain.Text = new RemainItem(assignment.DueTime - DateTime.UtcNow).ToString();
-            lb_unsubmitted_instructions.Text = assignment.Instructions.PlainText;
+            lb_unsubmitted_instructions.Text = assignment.Instructions?.PlainText;
 
             previous.Enabled = unsubmittedIndex > 0;
             next.Enabled = unsubmittedList.Count > unsubmittedIndex + 1;
