@@ -21,6 +21,9 @@ public sealed class AppFixture : IDisposable
 
   private readonly SynchronizationContext ui;
 
+  /// <summary>Where the browser stand-in writes the links the program opens.</summary>
+  internal static string BrowserLog => Path.Combine(ConfigHome, "browser.log");
+
   private readonly StringWriter toasts = new();
 
   /// <summary>What the toast stand-in has written (standard error) since the start.</summary>
@@ -39,7 +42,7 @@ public sealed class AppFixture : IDisposable
     var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
     while (!Directory.Exists(Path.Combine(root.FullName, "stubs", "browser"))) root = root.Parent;
     Environment.SetEnvironmentVariable("PATH", Path.Combine(root.FullName, "stubs", "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
-    Environment.SetEnvironmentVariable("PANDA_BROWSER_LOG", Path.Combine(ConfigHome, "browser.log"));
+    Environment.SetEnvironmentVariable("PANDA_BROWSER_LOG", BrowserLog);
     Kernel.ExeName = "PandAforWin";
     Kernel.ProductName = "PandA for Win";
     Kernel.Version = typeof(Kernel).Assembly.GetName().Version;
@@ -90,6 +93,13 @@ public sealed class AppFixture : IDisposable
     }
     return item;
   }
+
+  /// <summary>Shows the main window on the tab, as a user sees it: buttons of a hidden window do not click.</summary>
+  internal void Show(TabPage tab) => Ui(() =>
+  {
+    Kernel.ShowMainForm();
+    MainForm.Controls.OfType<TabControl>().Single().SelectedTab = tab;
+  });
 
   internal TaskTrayIcon Tray => Field<TaskTrayIcon>(null, "notifyIcon", typeof(Kernel));
 

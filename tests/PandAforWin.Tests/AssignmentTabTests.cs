@@ -27,13 +27,6 @@ public class AssignmentTabTests(AppFixture app)
 
   private void Radio(string box, string text) => app.Ui(() => AppFixture.Field<GroupBox>(Tab, box).Controls.OfType<RadioButton>().Single(r => r.Text == text).Checked = true);
 
-  /// <summary>Shows the main window on this tab, as a user sees it: buttons of a hidden window do not click.</summary>
-  private void Show() => app.Ui(() =>
-  {
-    Kernel.ShowMainForm();
-    app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab;
-  });
-
   /// <summary>Clicks on the screen (xdotool) inside the table's cell, dx pixels from its left edge.</summary>
   private void Click(int column, int row, int dx, string click = "click 1")
   {
@@ -107,7 +100,7 @@ public class AssignmentTabTests(AppFixture app)
   public void ClickingRemainTimeHeaderSortsByTimeAndIsSavedAndRestored()
   {
     static TimeSpan[] Remains(DataGridView table) => table.Rows.Cast<DataGridViewRow>().Select(r => ((RemainItem)r.Cells[4].Value).Time).ToArray();
-    Show();
+    app.Show(Tab);
     Click(4, -1, 10);
     Assert.Equal(app.Ui(() => Remains(Table)).OrderBy(t => t), app.Ui(() => Remains(Table)));
     Click(4, -1, 10);
@@ -122,7 +115,7 @@ public class AssignmentTabTests(AppFixture app)
   [Fact]
   public void AddUserAssignmentThroughTheDeadlinePicker()
   {
-    Show();
+    app.Show(Tab);
     var boxes = app.Ui(() => Tab.Controls.OfType<TextBox>().Where(t => t is not CustomTextBox).ToArray());
     var buttons = app.Ui(() => Tab.Controls.OfType<Button>().ToArray());
     var picked = AppFixture.Answer(DialogResult.None, form => form.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick());
@@ -140,7 +133,7 @@ public class AssignmentTabTests(AppFixture app)
   [Fact]
   public void PastDeadlineIsRefused()
   {
-    Show();
+    app.Show(Tab);
     var boxes = app.Ui(() => Tab.Controls.OfType<TextBox>().Where(t => t is not CustomTextBox).ToArray());
     var buttons = app.Ui(() => Tab.Controls.OfType<Button>().ToArray());
     var yesterday = DateTime.Now.AddDays(-1);
@@ -177,7 +170,7 @@ public class AssignmentTabTests(AppFixture app)
   public void PickingRemindTimeIsSavedAndOneAlreadyPastIsRefused()
   {
     var guid = new Guid(TestData.Exercise);
-    Show();
+    app.Show(Tab);
     // A click on the cell starts editing it, one on its arrow opens the list below it (0, 1, 12, 24, 48, an item in
     // 15 pixels), and a click on another cell commits the pick.
     void Pick(string id, int item)
@@ -206,7 +199,7 @@ public class AssignmentTabTests(AppFixture app)
   [Fact]
   public void DoubleClickOnTitleOpensTimetableOnThatAssignment()
   {
-    Show();
+    app.Show(Tab);
     Click(1, app.Ui(() => Row(TestData.Program).Index), 20, "click --repeat 2 --delay 80 1");
     var tabs = app.Ui(() => app.MainForm.Controls.OfType<TabControl>().Single());
     Assert.Equal("時間割", app.Ui(() => tabs.SelectedTab.Text));

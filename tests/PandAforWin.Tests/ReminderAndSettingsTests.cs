@@ -116,7 +116,7 @@ public class ReminderAndSettingsTests(AppFixture app)
   {
     var max = app.Ui(() => Tab.Controls.OfType<ExtendedNumericUpDown>().Single());
     // The digits can be read on the screen, left of the up/down buttons: something dark lies there.
-    app.Ui(() => { Kernel.ShowMainForm(); app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab; });
+    app.Show(Tab);
     var box = app.Ui(() => max.RectangleToScreen(new System.Drawing.Rectangle(3, 3, max.Width - 24, max.Height - 6)));
     System.Threading.Thread.Sleep(700);
     Assert.True(double.Parse(AppProcess.Run("import", $"-window root -crop {box.Width}x{box.Height}+{box.X}+{box.Y} -colorspace gray -format %[fx:minima] info:"), System.Globalization.CultureInfo.InvariantCulture) < 0.5);

@@ -22,18 +22,12 @@ public class TimetableTests(AppFixture app)
 
   private void Open(string site)
   {
-    app.Ui(() =>
-    {
-      Kernel.ShowMainForm();
-      app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab;
-    });
+    app.Show(Tab);
     AppFixture.Eventually(() => app.Ui(() => Cells.Cast<LectureCell>().Any(c => c.Enabled && c.Id == site)));
     app.Ui(() => Cells.Cast<LectureCell>().Single(c => c.Enabled && c.Id == site).PerformClick());
   }
 
   private void Press(string button) => app.Ui(() => AppFixture.Field<Button>(Tab, button).PerformClick());
-
-  private static string BrowserLog => Path.Combine(AppFixture.ConfigHome, "browser.log");
 
   [Fact]
   public void GridPlacesLecturesOfThisTermWithColourAndTooltip()
@@ -139,9 +133,9 @@ public class TimetableTests(AppFixture app)
   {
     Open(TestData.Site3);
     Press("open_assignment");
-    AppFixture.Eventually(() => File.Exists(BrowserLog) && File.ReadAllText(BrowserLog).Contains($"/portal/site/{TestData.Site3}/page/{TestData.Site3}-asn"));
+    AppFixture.Eventually(() => File.Exists(AppFixture.BrowserLog) && File.ReadAllText(AppFixture.BrowserLog).Contains($"/portal/site/{TestData.Site3}/page/{TestData.Site3}-asn"));
     Press("open_zoom");
-    AppFixture.Eventually(() => File.ReadAllText(BrowserLog).Contains($"{app.Server.Url}/access/basiclti/site/{TestData.Site3}/zoom"));
+    AppFixture.Eventually(() => File.ReadAllText(AppFixture.BrowserLog).Contains($"{app.Server.Url}/access/basiclti/site/{TestData.Site3}/zoom"));
   }
 
   [Theory]

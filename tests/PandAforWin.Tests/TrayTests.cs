@@ -25,8 +25,7 @@ public class TrayTests(AppFixture app)
     Assert.Equal($"PandA for Win: {Unsubmitted}件の未提出課題", app.Ui(() => app.TrayIcon.Text));
     Assert.Equal(["開く", "PandAを開く", "再読み込み", "再起動", "終了"], Items().Take(5).Select(i => i.Text));
     app.Ui(() => Items()[1].PerformClick());
-    var log = System.IO.Path.Combine(AppFixture.ConfigHome, "browser.log");
-    AppFixture.Eventually(() => System.IO.File.Exists(log) && System.IO.File.ReadAllText(log).Contains(app.Server.Url + "/portal\n"));
+    AppFixture.Eventually(() => System.IO.File.Exists(AppFixture.BrowserLog) && System.IO.File.ReadAllText(AppFixture.BrowserLog).Contains(app.Server.Url + "/portal\n"));
     var report = ConfigManager.Assignments[new Guid(TestData.Report)];
     var item = Item(report.Guid);
     Assert.Equal(report.ToString(), item.Text);
