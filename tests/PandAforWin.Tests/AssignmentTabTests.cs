@@ -167,6 +167,27 @@ public class AssignmentTabTests(AppFixture app)
   }
 
   [Fact]
+  public void MemoTypedAndLeftWithDownIsSavedAndTheProgramGoesOn()
+  {
+    // Kernel.Main ends the process on an exception that reaches this event.
+    var errors = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+    System.Threading.ThreadExceptionEventHandler record = (sender, e) => errors.Enqueue(e.Exception);
+    Application.ThreadException += record;
+    app.Show(Tab);
+    var guid = app.Ui(() => ((InternalAssignmentItem)Table.Rows[0].Cells[7].Value).Guid);
+    var before = ConfigManager.Assignments[guid];
+    for (var i = 0; i < 3 && !app.Ui(() => Table.IsCurrentCellInEditMode && Table.CurrentCell.RowIndex == 0); i++) Click(6, 0, 20);
+    AppProcess.Run("xdotool", "type memo");
+    AppProcess.Run("xdotool", "key Down");
+    System.Threading.Thread.Sleep(700);
+    Application.ThreadException -= record;
+    Assert.Empty(errors);
+    Assert.Equal("memo", ConfigManager.Assignments[guid].Comment);
+    Assert.Equal("memo", app.Ui(() => Row(guid.ToString()).Cells[6].Value));
+    app.Ui(() => { ConfigManager.UpdateAssignmentInfo(guid, before.Submitted, before.Remind, null); app.MainForm.Close(); });
+  }
+
+  [Fact]
   public void PickingRemindTimeIsSavedAndOneAlreadyPastIsRefused()
   {
     var guid = new Guid(TestData.Exercise);

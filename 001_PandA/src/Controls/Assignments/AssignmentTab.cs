@@ -35,6 +35,8 @@ namespace PandA.Controls.Assignments
 
         private readonly object tableLock = new object();
 
+        private static readonly bool mono = Environment.OSVersion.Platform == PlatformID.Unix;
+
         private DateTime time_add = DateTimeSelector.InvalidDate;
 
         internal AssignmentTab()
@@ -64,7 +66,6 @@ namespace PandA.Controls.Assignments
             assignmentTable.SortCompare += TableSortCompare;
             assignmentTable.CellValueChanged += CellValueChanged;
             assignmentTable.CellContentClick += CellContentClicked;
-            bool mono = Environment.OSVersion.Platform == PlatformID.Unix;
             // Mono raises no SortCompare and orders 残り時間 by its text: the rows are put in TableSortCompare's order.
             assignmentTable.Sorted += (sender, e) => { if (mono && assignmentTable.SortedColumn?.Index == 4) SortByRemainTime(); };
             // Mono raises no CellContentClick for column headers: the sort is saved once it is done.
@@ -653,6 +654,8 @@ namespace PandA.Controls.Assignments
         {
             // Invoke needs a window handle, which the hidden main window does not have before it is first shown.
             if (InvokeRequired) Invoke(new Action(UpdateTable));
+            // Mono moves the current cell after it commits an edit, through the rows as they were: they are rebuilt after that.
+            else if (mono && assignmentTable.IsCurrentCellInEditMode) BeginInvoke(new Action(UpdateTable));
             else UpdateTable();
         }
 
