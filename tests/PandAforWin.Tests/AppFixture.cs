@@ -101,6 +101,17 @@ public sealed class AppFixture : IDisposable
     MainForm.Controls.OfType<TabControl>().Single().SelectedTab = tab;
   });
 
+  /// <summary>
+  /// Types the webhook URLs in the 設定 tab's box as a user does and waits until they are kept: set directly, they
+  /// are overwritten by the box's own text when its start-up delay ends.
+  /// </summary>
+  internal void Webhook(string urls)
+  {
+    var box = Ui(() => Field<Controls.Configs.ConfigTab>(MainForm, "configTab").Controls.OfType<CustomTextBox>().Single());
+    Ui(() => box.Text = urls);
+    Eventually(() => ConfigManager.WebhookUrl == urls);
+  }
+
   internal TaskTrayIcon Tray => Field<TaskTrayIcon>(null, "notifyIcon", typeof(Kernel));
 
   internal NotifyIcon TrayIcon => Field<NotifyIcon>(Tray, "_base");

@@ -45,11 +45,11 @@ public class PluginTests(AppFixture app)
   {
     var example = Assert.Single(PluginManager.Plugins, p => p.Name == "Example");
     Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins", "PandAforWin.ExamplePlugin.dll"), example.Assembly.Location);
-    app.Ui(() => ConfigManager.WebhookUrl = "http://127.0.0.1:9/hook");
+    app.Webhook("http://127.0.0.1:9/hook");
     typeof(PluginManager).GetField("clock", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 58UL);
     var count = ConfigManager.Assignments.Count(a => !a.Submitted);
     AppFixture.Eventually(() => app.Toasts.Contains($"未提出課題: {count}件 (Webhook: http://127.0.0.1:9/hook)"));
-    app.Ui(() => ConfigManager.WebhookUrl = "");
+    app.Webhook("");
   }
 
   [Fact]

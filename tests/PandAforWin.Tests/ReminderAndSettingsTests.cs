@@ -46,7 +46,7 @@ public class ReminderAndSettingsTests(AppFixture app)
   [Fact]
   public void DueReminderShowsBalloonAndPostsToEachWebhook()
   {
-    app.Ui(() => ConfigManager.WebhookUrl = $"{app.Server.Url}/webhook; {app.Server.Url}/missing");
+    app.Webhook($"{app.Server.Url}/webhook; {app.Server.Url}/missing");
     var before = app.Server.Webhooks.Count;
     var assignment = Make("小論文", TimeSpan.FromHours(1) + TimeSpan.FromSeconds(1), RemindTime.H1);
     app.Ui(() => ConfigManager.AddAssignment(assignment));
@@ -73,7 +73,8 @@ public class ReminderAndSettingsTests(AppFixture app)
     Assert.Equal((assignment.DueTime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds, sent.GetProperty("due").GetDouble(), 3);
     Assert.Equal(Kernel.Version.Major, body.RootElement.GetProperty("version").GetProperty("major").GetInt32());
     Assert.True(body.RootElement.GetProperty("nonce").GetUInt64() > 0);
-    app.Ui(() => { ConfigManager.WebhookUrl = ""; ConfigManager.DeleteAssignment(assignment.Guid); });
+    app.Ui(() => ConfigManager.DeleteAssignment(assignment.Guid));
+    app.Webhook("");
   }
 
   [Fact]
@@ -118,8 +119,7 @@ public class ReminderAndSettingsTests(AppFixture app)
     // The digits can be read on the screen, left of the up/down buttons: something dark lies there.
     app.Show(Tab);
     var box = app.Ui(() => max.RectangleToScreen(new System.Drawing.Rectangle(3, 3, max.Width - 24, max.Height - 6)));
-    System.Threading.Thread.Sleep(700);
-    Assert.True(double.Parse(AppProcess.Run("import", $"-window root -crop {box.Width}x{box.Height}+{box.X}+{box.Y} -colorspace gray -format %[fx:minima] info:"), System.Globalization.CultureInfo.InvariantCulture) < 0.5);
+    AppFixture.Eventually(() => double.Parse(AppProcess.Run("import", $"-window root -crop {box.Width}x{box.Height}+{box.X}+{box.Y} -colorspace gray -format %[fx:minima] info:"), System.Globalization.CultureInfo.InvariantCulture) < 0.5, 5);
     app.Ui(() => app.MainForm.Close());
     app.Ui(() => max.Value = 1);
     Assert.Single(app.Ui(() => app.TrayIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Where(i => i.DropDownItems.Count > 0).ToList()));
@@ -158,6 +158,6 @@ public class ReminderAndSettingsTests(AppFixture app)
     Assert.NotEqual("http://127.0.0.1:9/hook", ConfigManager.WebhookUrl);
     AppFixture.Eventually(() => ConfigManager.WebhookUrl == "http://127.0.0.1:9/hook");
     Assert.Equal("http://127.0.0.1:9/hook", Stored().WebhookUrl);
-    app.Ui(() => ConfigManager.WebhookUrl = "");
+    app.Webhook("");
   }
 }

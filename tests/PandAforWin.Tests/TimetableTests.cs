@@ -110,8 +110,9 @@ public class TimetableTests(AppFixture app)
     });
     app.Ui(() => AppFixture.Method(table, "OnCellContentClick", new DataGridViewCellEventArgs(5, 0)));
     Assert.Equal("保存", save.Result);
-    AppFixture.Eventually(() => File.Exists(file) && File.ReadAllText(file) == "第1回の資料です。\n");
+    // The balloon comes once the file is written and closed.
     AppFixture.Eventually(() => app.Ui(() => app.TrayIcon.BalloonTipTitle) == "ダウンロード完了");
+    Assert.Equal("第1回の資料です。\n", File.ReadAllText(file));
 
     var pick = AppFixture.Answer(DialogResult.None, dialog =>
     {
