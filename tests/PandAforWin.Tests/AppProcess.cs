@@ -57,6 +57,8 @@ internal sealed class AppProcess : IDisposable
   {
     for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(200))
     {
+      // Until it is shown, the window may still be moved to its place.
+      if (!HasWindow(window)) continue;
       var tree = Run("xwininfo", "-root -tree");
       var at = tree.IndexOf($"\"{window}\"", StringComparison.Ordinal);
       if (at < 0) continue;
