@@ -35,6 +35,12 @@ public class AssignmentTabTests(AppFixture app)
     System.Threading.Thread.Sleep(700);
   }
 
+  /// <summary>Clicks the cell until it is being edited: a click on a cell that is not current only selects it.</summary>
+  private void Edit(int column, int row)
+  {
+    for (var i = 0; i < 3 && !app.Ui(() => Table.IsCurrentCellInEditMode && Table.CurrentCell.RowIndex == row); i++) Click(column, row, 20);
+  }
+
   private void Tool(string text) => app.Ui(() =>
   {
     app.MainForm.Controls.OfType<TabControl>().Single().SelectedTab = Tab;
@@ -176,7 +182,7 @@ public class AssignmentTabTests(AppFixture app)
     app.Show(Tab);
     var guid = app.Ui(() => ((InternalAssignmentItem)Table.Rows[0].Cells[7].Value).Guid);
     var before = ConfigManager.Assignments[guid];
-    for (var i = 0; i < 3 && !app.Ui(() => Table.IsCurrentCellInEditMode && Table.CurrentCell.RowIndex == 0); i++) Click(6, 0, 20);
+    Edit(6, 0);
     AppProcess.Run("xdotool", "type memo");
     AppProcess.Run("xdotool", "key Down");
     System.Threading.Thread.Sleep(700);
@@ -197,7 +203,7 @@ public class AssignmentTabTests(AppFixture app)
     void Pick(string id, int item)
     {
       var row = app.Ui(() => Row(id).Index);
-      for (var i = 0; i < 3 && !app.Ui(() => Table.IsCurrentCellInEditMode && Table.CurrentCell.RowIndex == row); i++) Click(5, row, 20);
+      Edit(5, row);
       for (var i = 0; i < 3 && !app.Ui(() => ((ComboBox)Table.EditingControl).DroppedDown); i++) Click(5, row, -8);
       var cell = app.Ui(() => Table.RectangleToScreen(Table.GetCellDisplayRectangle(5, row, false)));
       AppProcess.Run("xdotool", $"mousemove {cell.X + 20} {cell.Bottom + 10 + 15 * item} click 1");
