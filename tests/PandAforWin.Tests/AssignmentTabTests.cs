@@ -137,6 +137,34 @@ public class AssignmentTabTests(AppFixture app)
   }
 
   [Fact]
+  public void HourStepsPastMidnightShowTheOtherDayAndStopAtTheFirstYear()
+  {
+    app.Show(Tab);
+    var shown = new System.Collections.Generic.List<string>();
+    var picked = AppFixture.Answer(DialogResult.None, form =>
+    {
+      void Step(int year, int month, int day)
+      {
+        AppFixture.Field<ExtendedNumericUpDown>(form, "year").Value = year;
+        AppFixture.Field<ExtendedNumericUpDown>(form, "month").Value = month;
+        form.Controls.OfType<Cell>().Single(c => c.Visible && c.Day == day).PerformClick();
+        AppFixture.Field<ExtendedNumericUpDown>(form, "hour").Value = 0;
+        AppFixture.Field<ExtendedNumericUpDown>(form, "hour").Value = -1;
+        shown.Add(AppFixture.Field<Label>(form, "dateLabel").Text.Substring(0, 14));
+      }
+      try
+      {
+        Step(2030, 5, 15);
+        Step(2020, 1, 1);
+      }
+      finally { form.DialogResult = DialogResult.Cancel; }
+    });
+    app.Ui(() => Tab.Controls.OfType<Button>().Single(b => b.Text == "選択").PerformClick());
+    Assert.Equal("日時を選択", picked.Result);
+    Assert.Equal(new[] { "2030/05/14 23時", "2020/01/01 00時" }, shown);
+  }
+
+  [Fact]
   public void PastDeadlineIsRefused()
   {
     app.Show(Tab);
@@ -281,6 +309,7 @@ public class AssignmentTabTests(AppFixture app)
   [InlineData("TITLE:^演習問題\\d$", true)]
   [InlineData("title:^演習問題\\d$", false)]
   [InlineData("-LECTURE:代数$", false)]
+  [InlineData("TITLE:演習(", false)]
   public void SearchWordRules(string text, bool matches)
   {
     var word = new AssignmentSearchWord();

@@ -77,6 +77,7 @@ public class ScoreTabTests(AppFixture app)
   [InlineData("title:小テ", true)]
   [InlineData("LECTURE:基礎$", true)]
   [InlineData("lecture:基礎$", false)]
+  [InlineData("TITLE:小テ(", false)]
   [InlineData("情報", true)]
   public void ScoreSearchWordRules(string text, bool matches)
   {

@@ -13,7 +13,7 @@ namespace PandA.Alerts {
 
         public static explicit operator Alert (JsonAlert json) {
             return new Alert {
-                EventDate = TimeConverter.ToDateTime (json.Event),
+                EventDate = TimeConverter.ToDateTime (((System.Text.Json.JsonElement) json.EventDate ["time"]).GetInt64 ()),
                 Id = json.Id
             };
         }

@@ -18,7 +18,7 @@ namespace PandA.Assignments {
         internal Lecture Lecture { get; }
 
         internal bool HasInlineContent => (SubmisstionType & SubmisstionType.TextOnly) == SubmisstionType.TextOnly;
-        internal bool HasAttachments => (SubmisstionType & SubmisstionType.AttachmentOnly) == SubmisstionType.AttachmentOnly;
+        internal bool HasAttachments => (SubmisstionType & SubmisstionType.AttachmentOnly) == SubmisstionType.AttachmentOnly || SubmisstionType == SubmisstionType.SingleAttachment;
 
         internal bool IsEmpty {
             get {
@@ -26,6 +26,7 @@ namespace PandA.Assignments {
                     case SubmisstionType.TextOnly:
                         return string.IsNullOrEmpty (inlineText);
                     case SubmisstionType.AttachmentOnly:
+                    case SubmisstionType.SingleAttachment:
                         return attachments.Count == 0;
                     case SubmisstionType.TextAndAttachment:
                         return string.IsNullOrEmpty (inlineText) && attachments.Count == 0;
@@ -79,17 +80,23 @@ namespace PandA.Assignments {
             if (HasInlineContent) {
                 textContent["Assignment.view_submission_text"] = inlineText;
             }
-            var textPart = new FormUrlEncodedContent (textContent);
-            content.Add (textPart);
+            foreach (var field in textContent) {
+                content.Add (new StringContent (field.Value), field.Key);
+            }
 
-            foreach (var file in attachments) {
-                content.Add (CreateFileContent (file));
+            try {
+                foreach (var file in attachments) {
+                    content.Add (CreateFileContent (file));
+                }
+            } catch {
+                content.Dispose ();
+                throw;
             }
             return content;
         }
 
         private static StreamContent CreateFileContent (string path) {
-            var stream = new FileStream (path, FileMode.Open);
+            var stream = new FileStream (path, FileMode.Open, FileAccess.Read);
             var mime = MimeType.FromExtension (Path.GetExtension (path), Plugins.PluginManager.CustomMimes);
             var content = new StreamContent (stream) {
                 Headers = {

@@ -51,7 +51,7 @@ namespace PandA.Cache
         {
             EnsureDirectoryExists(CacheDir);
             DirectoryInfo info = new DirectoryInfo(CacheDir);
-            return info.EnumerateDirectories("*", SearchOption.AllDirectories).Select(d => GetCaches(d.Name).CalcCacheSize()).Sum();
+            return info.EnumerateDirectories().Select(d => GetCaches(d.Name).CalcCacheSize()).Sum();
         }
         #endregion
     }

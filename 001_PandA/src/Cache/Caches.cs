@@ -33,7 +33,9 @@ namespace PandA.Cache
             else
             {
                 byte[] sourceBytes = Encoding.UTF8.GetBytes(filename);
-                string hashed = string.Join(string.Empty, sha256.ComputeHash(sourceBytes).Select(b => b.ToString("x2")));
+                string hashed;
+                lock (sha256)
+                    hashed = string.Join(string.Empty, sha256.ComputeHash(sourceBytes).Select(b => b.ToString("x2")));
                 return Path.Combine(dir, hashed);
             }
         }
@@ -68,6 +70,7 @@ namespace PandA.Cache
                 return;
             CacheManager.EnsureDirectoryExists(CacheManager.CacheDir);
             string fullpath = GetFullPath(filename, ConfigManager.EncryptCahce);
+            _ = Directory.CreateDirectory(Path.GetDirectoryName(fullpath));
             if (ConfigManager.EncryptCahce)
                 rijndael.EncryptBytes(data, fullpath);
             else
@@ -105,8 +108,12 @@ namespace PandA.Cache
                 await rijndael.EncryptBytesAsync(data, fullpath);
             else
             {
-                using (var fs = new FileStream(fullpath, FileMode.Create, FileAccess.Write, FileShare.None))
-                    await fs.WriteAsync(data, 0, data.Length, cancellationToken);
+                try
+                {
+                    using (var fs = new FileStream(fullpath, FileMode.Create, FileAccess.Write, FileShare.None))
+                        await fs.WriteAsync(data, 0, data.Length, cancellationToken);
+                }
+                catch (OperationCanceledException) { }
                 if (cancellationToken.IsCancellationRequested)
                 {
                     File.Delete(fullpath); return;
@@ -161,7 +168,7 @@ namespace PandA.Cache
         internal long CalcCacheSize()
         {
             DirectoryInfo info = new DirectoryInfo(dir);
-            return info.EnumerateFiles().Select(fi => fi.Length).Sum();
+            return info.EnumerateFiles("*", SearchOption.AllDirectories).Select(fi => fi.Length).Sum();
         }
         #endregion
     }

@@ -20,7 +20,7 @@ namespace PandA.Calendar
             if (json.Events != null) foreach (var jsonEvent in json.Events)
             {
                 CalendarEvent calendarEvent = (CalendarEvent)jsonEvent;
-                events.Add(calendarEvent); 
+                if (calendarEvent != null) events.Add(calendarEvent); 
             };
             return events;
         }

@@ -295,7 +295,7 @@ namespace PandA.Config
         {
             DebugAssist.DebugPrint("Clearing credential.");
 
-            config.AppConfig.Credential = null;
+            config.AppConfig.Credential = new Credential();
             config.Save();
         }
 

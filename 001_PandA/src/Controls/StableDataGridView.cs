@@ -45,6 +45,7 @@ namespace PandA.Controls
             // and Descending (2), so adding one converts between them.
             dataGridViewColumn.HeaderCell.SortGlyphDirection = (SortOrder)direction + 1;
             var index = dataGridViewColumn.Index;
+            var sign = direction == ListSortDirection.Descending ? -1 : 1;
             var start = 0;
             var end = this.RowCount - 1;
             do
@@ -64,7 +65,7 @@ namespace PandA.Controls
                         right = (string)this[index, j + 1].FormattedValue;
                     }
 
-                    if (left.CompareTo(right) > 0)
+                    if (left.CompareTo(right) * sign > 0)
                     {
                         this.Swap(j, j + 1);
                         last = j;
@@ -94,7 +95,7 @@ namespace PandA.Controls
                         right = (string)this[index, k - 1].FormattedValue;
                     }
 
-                    if (left.CompareTo(right) < 0)
+                    if (left.CompareTo(right) * sign < 0)
                     {
                         this.Swap(k, k - 1);
                         last = k;

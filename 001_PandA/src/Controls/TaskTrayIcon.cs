@@ -195,10 +195,17 @@ namespace PandA.Controls
 			if (callback is not null)
 			{
 				_base.BalloonTipClicked += Callback;
+				_base.BalloonTipClosed += Closed;
 				void Callback(object sender, EventArgs e)
 				{
 					callback.Invoke(sender, e);
+					Closed(sender, e);
+				}
+				// A balloon closed without a click takes its callback away with it.
+				void Closed(object sender, EventArgs e)
+				{
 					_base.BalloonTipClicked -= Callback;
+					_base.BalloonTipClosed -= Closed;
 				}
 			}
 			_base.ShowBalloonTip(time);

@@ -24,5 +24,7 @@ namespace PandA.Feedback
 		public string Title { get; set; } = string.Empty;
 		[JsonPropertyName("text")]
 		public string Text { get; set; } = string.Empty;
+		[JsonPropertyName("email")]
+		public string Email { get; set; } = string.Empty;
 	}
 }

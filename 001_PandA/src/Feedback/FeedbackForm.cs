@@ -133,7 +133,9 @@ namespace PandA.Feedback
 			FeedbackContent content = new()
 			{
 				Title = tb_title.Text,
-				Text = tb_text.Text
+				Text = tb_text.Text,
+				Email = tb_email.Text,
+				Attachment = new(options)
 			};
 			_ = Send(content);
 			Close();
@@ -142,13 +144,15 @@ namespace PandA.Feedback
 		private async Task Send(FeedbackContent content)
 		{
 			StringContent json = new(content.Serialize(), Encoding.UTF8, "application/json");
-			HttpResponseMessage response = await client.PostAsync(URL, json);
+			HttpResponseMessage response;
+			try { response = await client.PostAsync(URL, json); }
+			catch (Exception e) when (e is HttpRequestException or TaskCanceledException) { response = null; }
 			ToastBuilder builder = new();
-			if (response.StatusCode is HttpStatusCode.OK)
+			if (response?.StatusCode is HttpStatusCode.OK)
 				builder.AddText("フィードバックを送信しました。");
 			else
 			{
-				DebugAssist.DebugPrint($"Sending feedback failed with status {response.StatusCode}.", LogLevel.Warning);
+				DebugAssist.DebugPrint($"Sending feedback failed with status {response?.StatusCode}.", LogLevel.Warning);
 				builder
 					.AddText("エラー")
 					.AddText("フィードバックの送信に失敗しました。");

@@ -78,12 +78,16 @@ namespace PandA.Feedback
 				Size = new Size(80, 40),
 				Parent = this
 			};
-			ok.Click += (object sender, EventArgs e) => Close();
+			ok.Click += (object sender, EventArgs e) =>
+			{
+				this.cancel = false;
+				Close();
+			};
 		}
 
 		internal AttachmentOptions ShowDailog(AttachmentOptions options)
 		{
-			cancel = false;
+			cancel = true;
 			cb_logFile.Checked = options.LogFile;
 			cb_cpu.Checked = options.CpuInfo;
 			cb_os.Checked = options.OSInfo;

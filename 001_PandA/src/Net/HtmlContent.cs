@@ -29,7 +29,7 @@ public sealed class HtmlContent
   /// PandA内部から取得された説明及び課題本体を含んだ字句を平文の文字列に変換して取得します。
   /// </summary>
   [XmlIgnore]
-  public string? PlainText => re_tag.Replace(HtmlString!, string.Empty);
+  public string? PlainText => re_tag.Replace(HtmlString ?? string.Empty, string.Empty);
 
   /// <summary>
   /// Returns the raw HTML unchanged.
@@ -50,8 +50,13 @@ public sealed class HtmlContent
   /// </summary>
   internal void AddToRichTextBox(RichTextBox rtb)
   {
-    //html文字列をWebbrowserに表示させます
+    //html文字列をWebbrowserに表示させ、読み込みが終わるまで待ちます
+    var loaded = false;
+    WebBrowserDocumentCompletedEventHandler completed = (sender, e) => loaded = true;
+    browser.DocumentCompleted += completed;
     browser.DocumentText = HtmlString;
+    while (!loaded) Application.DoEvents();
+    browser.DocumentCompleted -= completed;
 
     // Webbrowser上で、Richtext部分を取得します
     browser.Document!.ExecCommand("SelectAll", false, null);

@@ -133,7 +133,7 @@ namespace PandA.Plugins
             {
                 instance = Activator.CreateInstance(type);
             }
-            catch (MissingMemberException)
+            catch (Exception)
             {
                 return false;
             }
@@ -337,7 +337,7 @@ namespace PandA.Plugins
             clock++;
             foreach (var (guid, autoRun) in autoRuns.Items())
             {
-                if (!enabledList.TryGetValue(guid, out var enabled) || enabled)
+                if (enabledList.TryGetValue(guid, out var enabled) && enabled)
                 {
                     var period = autoRun.PeriodSeconds;
                     if (period == 0)

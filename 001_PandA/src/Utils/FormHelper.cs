@@ -47,7 +47,7 @@ namespace PandA.Utils
 			if (IsWindowOnCurrentVirtualDesktop(window))
 				return;
 
-			var desktopId = GetWindowDesktopId(window);
+			var desktopId = desktopManager.GetWindowDesktopId(GetForegroundWindow());
 			MoveWindowToDesktop(window, desktopId);
 		}
 	}

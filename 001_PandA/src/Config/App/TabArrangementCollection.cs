@@ -36,7 +36,7 @@ namespace PandA.Config.App
 
         public new void Add(TabArrangement item)
         {
-            Remove(this[item.Order]);
+            if (item.Visible) Remove(this[item.Order]);
             base.Add(item);
         }
     }

@@ -67,7 +67,7 @@ namespace PandA.Controls.Assignments {
          foreach(var pair in targets) {
             if(!CheckFilter(pair.Key, ref word)) {
                if(!CheckFilter(pair.Key.ToUpper(), ref word)) continue;
-               regex = new Regex(word);
+               try { regex = new Regex(word); } catch(ArgumentException) { }
             }
 
             this.Word = word.Normalize(NormalizationForm.FormKC);

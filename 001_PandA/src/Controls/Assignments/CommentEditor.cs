@@ -27,6 +27,7 @@ namespace PandA.Controls.Assignments
 
         internal string ShowDialog(string text)
         {
+            textBox.Text = text;
             changed = false;
             _ = ShowDialog();
             return cancel ? text : textBox.Text;

@@ -258,17 +258,29 @@ namespace PandA.Controls.Calendar
 			{
 				hour.ValueAsInt = 23;
 				var previois = CreateDateTime(day).AddDays(-1);
+				if (previois.Year < year.Minimum)
+				{
+					hour.ValueAsInt = 0;
+					return;
+				}
 				day = previois.Day;
 				year.Value = previois.Year;
 				month.Value = previois.Month;
+				SetDays();
 			}
 			else if (hour.ValueAsInt > 23)
 			{
 				hour.ValueAsInt = 0;
 				var next = CreateDateTime(day).AddDays(1);
+				if (next.Year > year.Maximum)
+				{
+					hour.ValueAsInt = 23;
+					return;
+				}
 				day = next.Day;
 				year.Value = next.Year;
 				month.Value = next.Month;
+				SetDays();
 			}
 			else UpdateTime();
 		}

@@ -63,7 +63,7 @@ namespace PandA.Controls.Scores
                 if (!CheckFilter(target.Key, ref word))
                 {
                     if (!CheckFilter(target.Key.ToUpper(), ref word)) continue;
-                    regex = new(word);
+                    try { regex = new(word); } catch (ArgumentException) { }
                 }
 
                 Word = word.Normalize(System.Text.NormalizationForm.FormKC);

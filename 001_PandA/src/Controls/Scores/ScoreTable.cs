@@ -140,7 +140,8 @@ namespace PandA.Controls.Scores
                 return;
             }
 
-            _ = sortedColumns.First();
+            var column = sortedColumns.First();
+            this.Sort(column, (ListSortDirection)(column.HeaderCell.SortGlyphDirection - 1));
             this.SetRowIndices();
         }
 

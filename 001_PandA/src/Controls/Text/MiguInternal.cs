@@ -48,9 +48,11 @@ namespace PandA.Controls.Text
 				//indexをインクリメント
 				index = pfc_counter++;
 			}
-			finally
+			catch
 			{
+				// 登録できた場合は、コレクションが使う間メモリを保持する
 				Marshal.FreeCoTaskMem(fontPtr);
+				throw;
 			}
 		}
 	}

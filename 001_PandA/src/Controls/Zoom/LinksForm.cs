@@ -229,6 +229,7 @@ namespace PandA.Controls.Zoom
 
         private static string FormatId(string id)
         {
+            if (id.Length < 11) return id;
             string part1 = id.Substring(0, 3);
             string part2 = id.Substring(3, 4);
             string part3 = id.Substring(7, 4);

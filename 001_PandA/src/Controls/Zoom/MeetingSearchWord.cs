@@ -80,7 +80,7 @@ namespace PandA.Controls.Zoom
                     if (!CheckFilter(pair.Key.ToUpper(), ref word))
                         continue;
 
-                    this.regex = new Regex(word);
+                    try { this.regex = new Regex(word); } catch (ArgumentException) { }
                 }
 
                 Set(word);

@@ -43,9 +43,10 @@ namespace PandA.Net.HtmlBuilders
 				if (value == _parent)
 					return;
 
-				_parent = value;
 				_parent?.RemoveChild(this);
-				value?.AddChild(this);
+				_parent = value;
+				if (value?.Children.Contains(this) == false)
+					value.AddChild(this);
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace PandA.Net.HtmlParser
             try
             {
                 SkipWhiteSpace();
-                if (Remaining >= 9 && Peek(9) == "<!DOCTYPE")
+                if (Remaining >= 9 && Peek(9).ToUpper() == "<!DOCTYPE")
                 {
                     while (CurrentChar != '>') positon++;
                     positon++;
@@ -67,12 +67,14 @@ namespace PandA.Net.HtmlParser
                     SkipComment();
                     if (CurrentChar == '<')
                     {
+                        int start = positon;
                         positon++;
                         SkipWhiteSpace();
                         if (CurrentChar != '/')
                         {
                             if (tags.Count>0 && plainTags.Contains(tags.Peek()))
                             {
+                                currentTag.AddChild((HtmlText)source.Substring(start, positon - start));
                                 ReadText();
                                 continue;
                             }
@@ -84,6 +86,7 @@ namespace PandA.Net.HtmlParser
                                 if (omission.TryGetValue(tags.Peek(), out string[] value) && value.Contains(name))
                                 {
                                     tags.Pop();
+                                    currentTag = currentTag.Parent ?? currentTag;
                                 }
                             }
 
@@ -191,7 +194,8 @@ namespace PandA.Net.HtmlParser
                     positon++;
                     SkipWhiteSpace();
                     separator = CurrentChar;
-                    positon++;
+                    if (separator == '"' || separator == '\'') positon++;
+                    else separator = '\0';
                 }
                 else
                 {
@@ -199,13 +203,13 @@ namespace PandA.Net.HtmlParser
                     continue;
                 }
                 StringBuilder value = new StringBuilder();
-                while (CurrentChar != separator)
+                while (separator != '\0' ? CurrentChar != separator : !IsWhiteSpace(CurrentChar) && CurrentChar != '>')
                 {
                     value.Append(CurrentChar);
                     positon++;
                 }
                 tag.AddAttribute(key.ToString(), value.ToString());
-                positon++;
+                if (separator != '\0') positon++;
                 SkipWhiteSpace();
             }
             while (CurrentChar != '>') positon++;

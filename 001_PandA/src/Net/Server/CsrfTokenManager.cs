@@ -45,6 +45,7 @@ namespace PandA.Net.Server
             };
             token.Elapsed += Expire;
             validValues.Add(token);
+            token.Start();
 
             return value;
         }

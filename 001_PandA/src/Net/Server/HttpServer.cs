@@ -18,7 +18,7 @@ namespace PandA.Net.Server
             await Task.Run(() =>
             {
                 listener.Start();
-                while (true)
+                while (listener.IsListening)
                 {
                     try
                     {
@@ -54,7 +54,9 @@ namespace PandA.Net.Server
             var url = request.Url;
             DebugAssist.DebugPrint("Requested " + request.HttpMethod + " " + url.AbsolutePath, LogLevel.Debug);
 
-            ResponseData data = GetData(request);
+            ResponseData data;
+            try { data = GetData(request); }
+            catch (System.Exception) { response.StatusCode = 500; throw; }
             if (data is null)
             {
                 response.StatusCode = 400;

@@ -50,7 +50,7 @@ namespace PandA.Quizes.Json
     public object AssessmentId { get; set; }
 
     [JsonPropertyName("assessmentMetaDataMap")]
-    public Dictionary<object, object> AssessmentMetaDataMap { get; set; }
+    public Dictionary<string, object> AssessmentMetaDataMap { get; set; }
 
     [JsonPropertyName("assessmentMetaDataSet")]
     public object AssessmentMetaDataSet { get; set; }

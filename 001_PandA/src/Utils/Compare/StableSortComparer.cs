@@ -1,6 +1,6 @@
 /*
  * Non-generic comparer that snapshots a sequence and compares items through IComparable. On a tie,
- * it finds each item's first position in the snapshot by a linear CompareTo scan and orders by
+ * it finds each item's first position in the snapshot by a linear Equals scan and orders by
  * those positions, returning 0 if either item is absent. Null or non-IComparable arguments compare
  * as 0.
  */
@@ -23,7 +23,7 @@ namespace PandA.Utils.Compare
     private int FindIndex( IComparable item ) {
 
       for( int i = 0; i < collection.Count; i++ ) {
-        if( item.CompareTo( collection[ i ] ) == 0 ) return i;
+        if( Equals( item, collection[ i ] ) ) return i;
       }
 
       return -1;

@@ -27,12 +27,13 @@ namespace PandA.Utils.Holidays
     /// 日付と祝日の名前を格納したコレクション。
     /// </returns>
     internal static async Task<HolidayCollection> GetHolidays() {
-      // The cache is used while the current year equals the year of the last fetch. lastLoaded
-      // starts at UnixEpoch, so the first call fetches unless the current year is that value's
-      // year. The first call in each new year fetches again.
-      if( DateTime.Now.Year == lastLoaded.Year ) return holidays!;
+      // The cache is used while the current year equals the year of the last finished fetch.
+      // lastLoaded starts at UnixEpoch, so the first call fetches unless the current year is that
+      // value's year. The first call in each new year fetches again.
+      if( DateTime.Now.Year == lastLoaded.Year && holidays != null ) return holidays;
+      holidays = await Client.GetHolidays();
       lastLoaded = DateTime.Now;
-      return holidays = await Client.GetHolidays();
+      return holidays;
     }
 
     /// <summary>
