@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace PandA;
@@ -20,8 +21,12 @@ internal sealed class CsvWriter : IDisposable
 
     internal void AddRow(params string[] items)
     {
-        writer.WriteLine(string.Join(",", items));
+        writer.WriteLine(string.Join(",", items.Select(Escape)));
     }
+
+    // A field with a comma, a quote or a line break is quoted, and its quotes are doubled.
+    private static string Escape(string item)
+        => item is null || item.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? item : "\"" + item.Replace("\"", "\"\"") + "\"";
 
     #region IDisposable Support
 

@@ -118,6 +118,9 @@ internal static class Kernel
         catch (Exception ex)
         {
             MessageBox.Show(ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            // Environment.Exit skips the finally below, so the icon and the log are closed here.
+            notifyIcon?.Hide();
+            DebugAssist.Close();
             Environment.Exit(EXIT_ERROR);
         }
         finally
@@ -299,8 +302,8 @@ internal static class Kernel
         }
         finally
         {
-            Marshal.FinalReleaseComObject(shortcut);
-            Marshal.FinalReleaseComObject(shell);
+            if (shortcut != null) Marshal.FinalReleaseComObject(shortcut);
+            if (shell != null) Marshal.FinalReleaseComObject(shell);
         }
     }
 

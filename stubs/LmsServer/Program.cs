@@ -2,7 +2,7 @@
 // file read at start, what the app's Net/Client.cs asks for: logout, the login page and its POST (a fresh login
 // ticket each time, a session cookie on success), the portal page listing the user's sites, the direct/*.json
 // APIs, site pages with their tool menus, the assignment tool pages that submission sync reads, and resource
-// files. It also receives webhook posts on /webhook and records each body. Usage: LmsServer PORT [DATA [LOG]].
+// files. It also receives webhook posts on /webhook, records each body and answers 204. Usage: LmsServer PORT [DATA [LOG]].
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -130,6 +130,7 @@ namespace LmsServer
                 lock (Webhooks) Webhooks.Add(body);
                 Console.WriteLine("webhook: " + body);
                 if (log != null) File.AppendAllText(log, body + Environment.NewLine);
+                response.StatusCode = 204;
                 return;
             }
             if (path == "/portal/logout")

@@ -46,7 +46,8 @@ public class ReminderAndSettingsTests(AppFixture app)
   [Fact]
   public void DueReminderShowsBalloonAndPostsToEachWebhook()
   {
-    app.Webhook($"{app.Server.Url}/webhook; {app.Server.Url}/missing");
+    // One host that cannot be reached, one that refuses, then one that answers 204 No Content.
+    app.Webhook($"http://localhost:1/webhook; {app.Server.Url}/missing; {app.Server.Url}/webhook");
     var before = app.Server.Webhooks.Count;
     var assignment = Make("小論文", TimeSpan.FromHours(1) + TimeSpan.FromSeconds(1), RemindTime.H1);
     app.Ui(() => ConfigManager.AddAssignment(assignment));

@@ -93,13 +93,20 @@ namespace PandA.Api
             string json = Serialize();
             foreach (var url in urls)
             {
-                var sc = new StringContent(json, Encoding.UTF8, "application/json");
+                using var sc = new StringContent(json, Encoding.UTF8, "application/json");
                 DebugAssist.DebugPrint($"Webhook for {url}.");
-                var resp = await client.PostAsync(url, sc);
-                DebugAssist.DebugPrint(resp.StatusCode.ToString());
-                if (resp.StatusCode != HttpStatusCode.OK)
-                    Kernel.ShowNotification($"{url} returned {resp.StatusCode}", "Webhook Error", ToolTipIcon.Warning,
-                        3000);
+                try
+                {
+                    using var resp = await client.PostAsync(url, sc);
+                    DebugAssist.DebugPrint(resp.StatusCode.ToString());
+                    if (!resp.IsSuccessStatusCode)
+                        Kernel.ShowNotification($"{url} returned {resp.StatusCode}", "Webhook Error", ToolTipIcon.Warning,
+                            3000);
+                }
+                catch (Exception e)
+                {
+                    Kernel.ShowNotification($"{url}: {e.Message}", "Webhook Error", ToolTipIcon.Warning, 3000);
+                }
             }
         }
     }

@@ -24,7 +24,7 @@ namespace PandA.Assignments {
         internal List<AssignmentData> Assignments { get; } = new List<AssignmentData> ();
 
         internal AssignmentPage (string page) {
-            page = page?.Replace ("\n", string.Empty);
+            page = page?.Replace ("\n", string.Empty) ?? string.Empty;
             foreach (Match assignment in re_assignmet.Matches (page)) {
                 var guid = new Guid (assignment.Groups [2].Value);
                 var submitted = assignment.Groups [3].Value.Trim ().StartsWith ("提出") || assignment.Groups [3].Value.Trim () == "返却されました";
@@ -36,6 +36,7 @@ namespace PandA.Assignments {
             var stub = await Client.DownloadPage (basePageUrl, false);
             stub = stub?.Replace ("\n", string.Empty) ?? string.Empty;
             var match = re_url.Match (stub);
+            if (!match.Success) return new AssignmentPage (null);
             var url = match.Groups [1].Value;
             var page = await Client.DownloadPage (url, false);
             return new AssignmentPage (page);

@@ -57,19 +57,21 @@ namespace PandA.Backup
         internal static void Add(string filename)
         {
             string backupFilename = GetBackupFileName(filename);
-            files[filename] = backupFilename;
+            lock (files) files[filename] = backupFilename;
             Execute(filename, backupFilename);
         }
 
         internal static void Remove(string filename)
         {
-            _ = files.Remove(filename);
+            lock (files) _ = files.Remove(filename);
             File.Delete(GetBackupFileName(filename));
         }
 
         private static void Execute(object sender, ElapsedEventArgs e)
         {
-            foreach (var (source, destination) in files.Items())
+            List<(string, string)> items;
+            lock (files) items = files.Items().ToList();
+            foreach (var (source, destination) in items)
                 _ = Execute(source, destination);
         }
 

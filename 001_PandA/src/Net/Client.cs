@@ -58,7 +58,7 @@ namespace PandA.Net
             try
             {
                 DebugPrint("Start logging in.");
-                await client.GetAsync(LogoutUrl);
+                (await client.GetAsync(LogoutUrl)).Dispose();
 
                 res = await client.GetAsync(LoginUrl);
                 if ((int)res.StatusCode / 100 == 5)
@@ -87,6 +87,7 @@ namespace PandA.Net
                     { "_eventId", "submit" }
                 };
                 var post = new FormUrlEncodedContent(values);
+                res.Dispose();
                 res = await client.PostAsync(LoginUrl, post, false);
                 if (res.StatusCode != HttpStatusCode.OK) return false;
 
@@ -372,7 +373,7 @@ namespace PandA.Net
             }
 
             str = str.Replace("\n", "");
-            var links = Regex.Match(str, "<div id=\"toolMenu\".*>.+?</div>").Value.Split(new[] { "</a>" }, StringSplitOptions.RemoveEmptyEntries);
+            var links = Regex.Match(str, "<div id=\"toolMenu\".*?>.+?</div>").Value.Split(new[] { "</a>" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var link in links)
             {
                 if (link.Contains(keyword_ja) || (!string.IsNullOrEmpty(keyword_en) && link.Contains(keyword_en)))
@@ -495,7 +496,7 @@ namespace PandA.Net
             return true;
         }
 
-        private static StreamContent CreateFileContent(string path) => new(new FileStream(path, FileMode.Open))
+        private static StreamContent CreateFileContent(string path) => new(new FileStream(path, FileMode.Open, FileAccess.Read))
         {
             Headers =
             {

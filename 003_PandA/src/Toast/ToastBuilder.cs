@@ -62,7 +62,7 @@ namespace PandA.Toast
                 headers[text] = headerId;
             }
             var arg = $"toastId={Id}&headerId={headerId:X}";
-            if (callback != null) ToastNotificationManager.Callbacks[arg] = callback;
+            if (callback != null) lock (ToastNotificationManager.Callbacks) ToastNotificationManager.Callbacks[arg] = callback;
             Builder.AddHeader(headerId.ToString(), text, arg);
             return this;
         }
@@ -76,7 +76,7 @@ namespace PandA.Toast
         public ToastBuilder AddButton(string text, ToastActivatedHandler callback)
         {
             var arg = $"toastId={Id}&buttonId={prng.NextUInt64():X}";
-            if (callback != null) ToastNotificationManager.Callbacks[arg] = callback;
+            if (callback != null) lock (ToastNotificationManager.Callbacks) ToastNotificationManager.Callbacks[arg] = callback;
             Builder.AddButton(new ToastButton(text, arg));
             return this;
         }
@@ -135,9 +135,9 @@ namespace PandA.Toast
 
         public Windows.UI.Notifications.ToastNotification GetToastNotification()
         {
-            var nameId = "conversationId=" + Id;
+            var nameId = $"toastId={Id}&conversationId={Id}";
             Builder.AddToastActivationInfo(nameId, ToastActivationType.Foreground);
-            if (Callback != null) ToastNotificationManager.Callbacks[nameId] = Callback;
+            if (Callback != null) lock (ToastNotificationManager.Callbacks) ToastNotificationManager.Callbacks[nameId] = Callback;
             var notify = new ToastNotification(Builder.GetToastContent().GetXml());
             if (data.Count > 0)
                 notify.Data = new global::Windows.UI.Notifications.NotificationData(data, 0);

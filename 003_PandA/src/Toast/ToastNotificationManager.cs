@@ -18,7 +18,9 @@ namespace PandA.Toast
         {
             try
             {
-                if (!Callbacks.TryGetValue(e.Argument, out var callback)) return;
+                ToastActivatedHandler callback;
+                lock (Callbacks)
+                    if (!Callbacks.TryGetValue(e.Argument, out callback)) return;
                 if (callback == null) return;
                 callback(e.UserInput);
             }
@@ -32,14 +34,17 @@ namespace PandA.Toast
         {
             var id = args.ToastId;
             var set = new HashSet<string>();
-            foreach (var key in Callbacks.Keys)
+            lock (Callbacks)
             {
-                if (((ToastArgument)key).ToastId == id)
-                    set.Add(key);
-            }
-            foreach (var key in set)
-            {
-                Callbacks.Remove(key);
+                foreach (var key in Callbacks.Keys)
+                {
+                    if (((ToastArgument)key).ToastId == id)
+                        set.Add(key);
+                }
+                foreach (var key in set)
+                {
+                    Callbacks.Remove(key);
+                }
             }
         }
 

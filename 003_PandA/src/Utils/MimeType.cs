@@ -113,8 +113,8 @@ namespace PandA.Utils
             return (obj is MimeType mime) && (Mime == mime.Mime);
         }
 
-        public static bool operator ==(MimeType left, MimeType right) => left.Mime == right.Mime;
+        public static bool operator ==(MimeType left, MimeType right) => Equals(left, right);
 
-        public static bool operator !=(MimeType left, MimeType right) => left.Mime != right.Mime;
+        public static bool operator !=(MimeType left, MimeType right) => !Equals(left, right);
     }
 }

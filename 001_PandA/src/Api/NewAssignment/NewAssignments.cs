@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using PandA.Assignments;
 
 namespace PandA.Api.NewAssignment {
+    using Assignment = PandA.Assignments.Assignment;
+
     public class NewAssignments : JsonObjectBase {
         [JsonPropertyName("assignments")]
         public List<Assignment> Assignments { get; set; }

@@ -8,6 +8,8 @@ using PandA.Config;
 
 namespace PandA.Api.Remind
 {
+    using Assignment = PandA.Assignments.Assignment;
+
     public class AssignmentObject
     {
         [JsonPropertyName("lecture")]

@@ -493,6 +493,9 @@ namespace PandA.Controls.Assignments
                 if (!ok)
                 {
                     MessageBox.Show("リマインド時刻を現在時刻よりも前に設定することはできません。この変更は無視されます。", "PandA for Win", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    // 元のリマインドに戻し、それを登録し直します
+                    RemindTime stored = ConfigManager.Assignments[((InternalAssignmentItem)row.Cells[7].Value).Guid].Remind;
+                    if (!Equals(row.Cells[5].Value, stored)) row.Cells[5].Value = stored;
                     return;
                 }
             }
@@ -707,7 +710,7 @@ namespace PandA.Controls.Assignments
 
                             string comment = row.Cells[6].Value?.ToString() ?? string.Empty;
 
-                            csv.AddRow(submitted, $"\"{name}\"", $"\"{lecture}\"", dueTime, remainTime, $"\"{comment}\"");
+                            csv.AddRow(submitted, name, lecture, dueTime, remainTime, comment);
                         }
 
                         Kernel.ShowNotification(sfd.FileName, "保存完了", ToolTipIcon.Info, 3 * 1000);

@@ -247,7 +247,7 @@ namespace PandA.Controls.Assignments
             base.OnCellValueChanged(e);
             var row = Rows[e.RowIndex] as AssignmentTableRow;
             // Column 5 is the reminder column. If the reminder cannot be registered, the user is
-            // told and the method returns before anything is saved to ConfigManager.
+            // told, the cell goes back to the stored reminder and nothing else is saved.
             if (e.ColumnIndex == 5)         // 通知設定の変更時
             {
                 // リマインダーを登録
@@ -257,6 +257,9 @@ namespace PandA.Controls.Assignments
                                     "PandA for Win",
                                     MessageBoxButtons.OK,
                                     MessageBoxIcon.Asterisk);
+                    // 元のリマインドに戻し、それを登録し直す
+                    var stored = (int)ConfigManager.Assignments[row.Guid].Remind;
+                    if (!Equals(Rows[e.RowIndex].Cells[5].Value, stored)) Rows[e.RowIndex].Cells[5].Value = stored;
                     return;
                 }
             }
@@ -282,7 +285,6 @@ namespace PandA.Controls.Assignments
             if (e.RowIndex < 0)
             {
                 SetRowIndices();
-                return;
             }
             // ソートのために列ヘッダーの状態を記録
             foreach (DataGridViewColumn column in Columns)
@@ -420,8 +422,7 @@ namespace PandA.Controls.Assignments
                     foreach (var row in AssignmentRows)
                     {
                         // Only rows visible at export time are written. The submitted state
-                        // becomes 1 or 0, title and lecture are wrapped in double quotes here, and
-                        // a null memo becomes an empty field.
+                        // becomes 1 or 0, and a null memo becomes an empty field.
                         if (row.Visible)
                         {
                             var submitted = row.Submitted ? "1" : "0";
@@ -432,7 +433,7 @@ namespace PandA.Controls.Assignments
                             var comment = row.Comment?.ToString() ?? string.Empty;
                             sr.AddRow(new string[]
                             {
-                                submitted, "\"" + title + "\"", "\"" + lecture + "\"", duedate, remain, comment
+                                submitted, title, lecture, duedate, remain, comment
                             });
                         }
                     }

@@ -85,7 +85,11 @@ namespace PandA.Controls.Resource
             new Thread(async () =>
             {
                 string dst = sfd.FileName;
-                if (!await Client.Login()) MessageBox.Show("PandAにログインできませんでした。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                if (!await Client.Login())
+                {
+                    MessageBox.Show("PandAにログインできませんでした。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return;
+                }
                 if (await Client.DownloadFile(file.Url, dst, false)) Kernel.ShowNotification(file.Title + "\n(保存先: " + dst + ")", "ダウンロード完了", ToolTipIcon.Info, 3000);
                 else Kernel.ShowNotification(file.Title + "\n(保存先: " + dst + ")", "ダウンロード失敗", ToolTipIcon.Info, 3000);
             }).Start();
@@ -95,7 +99,7 @@ namespace PandA.Controls.Resource
 
         private void DownloadAll()
         {
-            IEnumerable<ResourceFile> list = table.Rows.Cast<DataGridViewRow>().Where(row => (bool)row.Cells[0].Value).Select(row => (ResourceFile)row.Cells[6].Value);
+            IEnumerable<ResourceFile> list = table.Rows.Cast<DataGridViewRow>().Where(row => (bool)row.Cells[0].Value).Select(row => (ResourceFile)row.Cells[6].Value).ToList();
             if (!list.Any()) return;
             using FolderBrowserDialog cfd = new() { Description = "フォルダを選択" };
             if (cfd.ShowDialog() != DialogResult.OK) return;
@@ -106,7 +110,11 @@ namespace PandA.Controls.Resource
                 bool failed = false;
                 ResourceFile[] files = new ResourceFile[list.Count()];
                 list.ToList().CopyTo(files);
-                if (!await Client.Login()) MessageBox.Show("PandAにログインできませんでした。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                if (!await Client.Login())
+                {
+                    MessageBox.Show("PandAにログインできませんでした。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return;
+                }
                 foreach (ResourceFile file in files)
                 {
                     string path = System.IO.Path.Combine(dstDir, file.Title);

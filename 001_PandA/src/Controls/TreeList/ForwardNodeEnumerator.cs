@@ -75,7 +75,7 @@ namespace PandA.Controls.TreeList
 
         public void Reset()
         {
-            m_current = m_firstNode;
+            m_current = null;
         }
     }
 }
