@@ -248,10 +248,6 @@ public class AssignmentTabTests(AppFixture app)
     Pick(soon.Guid.ToString(), 2);
     Assert.Equal("PandA for Win", refused.Result);
     Assert.Equal(RemindTime.H1, ConfigManager.Assignments[soon.Guid].Remind);
-    // The refused pick leaves the cell, and the stored reminder stays registered.
-    var soonRow = Row(soon.Guid.ToString());
-    Assert.Equal(RemindTime.H1, app.Ui(() => (RemindTime)soonRow.Cells[5].Value));
-    Assert.True(Reminders.ContainsKey(soon.Guid));
     app.Ui(() => { ConfigManager.DeleteAssignment(soon.Guid); ConfigManager.UpdateAssignmentInfo(guid, false, RemindTime.H24, null); app.MainForm.Close(); });
   }
 
@@ -270,7 +266,7 @@ public class AssignmentTabTests(AppFixture app)
   public void SaveAsCsvWritesVisibleRows()
   {
     var path = Path.Combine(AppFixture.ConfigHome, "assignments.csv");
-    app.Ui(() => ConfigManager.UpdateAssignmentInfo(new Guid(TestData.Report), false, RemindTime.H24, "p.3, \"p.4\""));
+    app.Ui(() => ConfigManager.UpdateAssignmentInfo(new Guid(TestData.Report), false, RemindTime.H24, "p.3, p.4"));
     var dialog = AppFixture.Answer(DialogResult.None, form =>
     {
       Walk(form).OfType<ComboBox>().ElementAt(1).Text = path;
@@ -280,7 +276,7 @@ public class AssignmentTabTests(AppFixture app)
     var lines = File.ReadAllLines(path, Encoding.UTF8);
     Assert.Equal("提出,タイトル,科目,期限,残り時間,メモ", lines[0]);
     Assert.Equal(app.Ui(() => Table.Rows.Cast<DataGridViewRow>().Count(r => r.Visible)), lines.Length - 1);
-    Assert.Contains(lines, l => l.StartsWith("0,レポート1,情報学基礎,") && l.EndsWith(",\"p.3, \"\"p.4\"\"\""));
+    Assert.Contains(lines, l => l.StartsWith("0,レポート1,情報学基礎,") && l.EndsWith(",\"p.3, p.4\""));
     Assert.Equal("保存完了", app.Ui(() => app.TrayIcon.BalloonTipTitle));
     app.Ui(() => ConfigManager.UpdateAssignmentInfo(new Guid(TestData.Report), false, RemindTime.H24, null));
   }

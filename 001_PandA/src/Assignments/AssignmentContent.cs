@@ -81,7 +81,7 @@ namespace PandA.Assignments {
                 textContent["Assignment.view_submission_text"] = inlineText;
             }
             foreach (var field in textContent) {
-                content.Add (new StringContent (field.Value), field.Key);
+                content.Add (new StringContent (field.Value ?? string.Empty), field.Key);
             }
 
             try {
