@@ -21,12 +21,8 @@ internal sealed class CsvWriter : IDisposable
 
     internal void AddRow(params string[] items)
     {
-        writer.WriteLine(string.Join(",", items.Select(Escape)));
+        writer.WriteLine(string.Join(",", items.Select(Utils.CsvWriter.Escape)));
     }
-
-    // A field with a comma, a quote or a line break is quoted, and its quotes are doubled.
-    private static string Escape(string item)
-        => item is null || item.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? item : "\"" + item.Replace("\"", "\"\"") + "\"";
 
     #region IDisposable Support
 

@@ -19,7 +19,7 @@ namespace PandA.Utils
 		internal void AddRow(params object[] items) => AddRow(items.Select(item => item?.ToString()).ToArray());
 
 		// カンマ、引用符、改行を含む項目は引用符で囲み、中の引用符を二つにします
-		private static string Escape(string item)
+		internal static string Escape(string item)
 			=> item is null || item.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? item : "\"" + item.Replace("\"", "\"\"") + "\"";
 
 		public void Dispose() => Dispose(true);
