@@ -12,8 +12,8 @@ if [ -z "$DISPLAY" ]; then
 fi
 dotnet build PandA.slnx -v q -nologo
 # The example plugin goes to the app's ./plugins.
-mkdir -p 001_PandA/bin/Debug/net48/plugins
-cp 002_PandAPlugins/Example/bin/Debug/net48/PandAforWin.ExamplePlugin.dll 001_PandA/bin/Debug/net48/plugins/
+mkdir -p PandAforWin/bin/Debug/net48/plugins
+cp 002_PandAPlugins/Example/bin/Debug/net48/PandAforWin.ExamplePlugin.dll PandAforWin/bin/Debug/net48/plugins/
 url="http://127.0.0.1:${PANDA_PORT:-8931}"
 # The browser stand-in: links the app opens are written to browser.log.
 export PATH="$PWD/stubs/browser:$PATH" PANDA_BROWSER_LOG="$PWD/browser.log"
@@ -26,7 +26,7 @@ elif ! grep -q "<lms-url>" "$cfg"; then
 fi
 mono stubs/LmsServer/bin/Debug/net48/LmsServer.exe "${PANDA_PORT:-8931}" stubs/LmsServer/bin/Debug/net48/sample-data.json "$PWD/webhooks.log" &
 server=$!
-cd 001_PandA/bin/Debug/net48
+cd PandAforWin/bin/Debug/net48
 trayer --edge top --align right --widthtype pixel --width 200 --height 24 &
 tray=$!
 trap 'kill $tray $server 2>/dev/null' EXIT
