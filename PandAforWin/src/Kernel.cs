@@ -99,13 +99,13 @@ internal static class Kernel
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            var status = System.Reflection.Assembly.GetExecutingAssembly();
-            Version = status.GetName().Version;
+            var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            Version = assembly.GetName().Version;
             DebugAssist.DebugPrint($"Version {Version}");
-            ExeName = status.GetName().Name;
+            ExeName = assembly.GetName().Name;
             // If the assembly has no title attribute, the cast yields null and reading Title
             // throws, which the catch below reports.
-            ProductName = ((System.Reflection.AssemblyTitleAttribute)Attribute.GetCustomAttribute(status, typeof(System.Reflection.AssemblyTitleAttribute))).Title;
+            ProductName = ((System.Reflection.AssemblyTitleAttribute)Attribute.GetCustomAttribute(assembly, typeof(System.Reflection.AssemblyTitleAttribute))).Title;
             AssemblyPath = Application.ExecutablePath;
             startupLinkPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup),
                                            $"{ProductName}.lnk");

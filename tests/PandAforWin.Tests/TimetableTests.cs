@@ -92,11 +92,11 @@ public class TimetableTests(AppFixture app)
   {
     Open(TestData.Site2);
     var none = AppFixture.Answer(DialogResult.OK);
-    Press("open_resouces");
+    Press("open_resources");
     Assert.Equal("線形代数", none.Result);
 
     Open(TestData.Site1);
-    Press("open_resouces");
+    Press("open_resources");
     AppFixture.Eventually(() => app.Ui(() => Application.OpenForms.OfType<ContentsForm>().Any()));
     var form = app.Ui(() => Application.OpenForms.OfType<ContentsForm>().Single());
     var table = AppFixture.Field<DataGridView>(form, "table");

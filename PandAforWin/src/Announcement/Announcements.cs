@@ -12,7 +12,7 @@ namespace PandA.Announcement
         public static explicit operator Announcements(JsonAnnouncements json)
         {
             var result = new Announcements();
-            foreach (var jod in json.Announcements) result.AnnouncementList.Add(((Announcement) jod));
+            foreach (var announcement in json.Announcements) result.AnnouncementList.Add((Announcement) announcement);
 
             return result;
         }

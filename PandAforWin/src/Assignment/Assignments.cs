@@ -99,11 +99,11 @@ namespace PandA.Assignment
         public static explicit operator Assignments(Json.JsonAssignments jsonAssignments)
         {
             var assignments = new Assignments();
-            foreach (var ass in jsonAssignments.Assignments) 
+            foreach (var assignment in jsonAssignments.Assignments) 
             {
                 try
                 {
-                    assignments.Add(((Assignment) ass));
+                    assignments.Add((Assignment) assignment);
                 }
                 catch (ArgumentException)
                 {

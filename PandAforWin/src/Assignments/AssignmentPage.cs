@@ -19,13 +19,13 @@ namespace PandA.Assignments {
 
     internal sealed class AssignmentPage {
         private static readonly Regex re_url = new Regex ("<iframe\tname=\".+?src=\"(.+?)\\?panel=Main\">");
-        private static readonly Regex re_assignmet = new Regex ("<tr>.+?<a href=\".+?\\?(assignmentReference|submissionId)=/assignment/.+?/.+?/([^&/]+).+?\">.+?<td headers=\"status\">(.+?)</td>.+?</tr>");
+        private static readonly Regex re_assignment = new Regex ("<tr>.+?<a href=\".+?\\?(assignmentReference|submissionId)=/assignment/.+?/.+?/([^&/]+).+?\">.+?<td headers=\"status\">(.+?)</td>.+?</tr>");
 
         internal List<AssignmentData> Assignments { get; } = new List<AssignmentData> ();
 
         internal AssignmentPage (string page) {
             page = page?.Replace ("\n", string.Empty) ?? string.Empty;
-            foreach (Match assignment in re_assignmet.Matches (page)) {
+            foreach (Match assignment in re_assignment.Matches (page)) {
                 var guid = new Guid (assignment.Groups [2].Value);
                 var submitted = assignment.Groups [3].Value.Trim ().StartsWith ("提出") || assignment.Groups [3].Value.Trim () == "返却されました";
                 Assignments.Add (new AssignmentData (guid, submitted));

@@ -69,9 +69,9 @@ namespace PandA.Cache
             if (!forceWrite && Contains(filename, modified))
                 return;
             CacheManager.EnsureDirectoryExists(CacheManager.CacheDir);
-            string fullpath = GetFullPath(filename, ConfigManager.EncryptCahce);
+            string fullpath = GetFullPath(filename, ConfigManager.EncryptCache);
             _ = Directory.CreateDirectory(Path.GetDirectoryName(fullpath));
-            if (ConfigManager.EncryptCahce)
+            if (ConfigManager.EncryptCache)
                 rijndael.EncryptBytes(data, fullpath);
             else
                 using (var fs = new FileStream(fullpath, FileMode.Create, FileAccess.Write, FileShare.None))
@@ -86,9 +86,9 @@ namespace PandA.Cache
             if (!forceWrite && Contains(filename, modified))
                 return;
             CacheManager.EnsureDirectoryExists(CacheManager.CacheDir);
-            string destPath = GetFullPath(filename, ConfigManager.EncryptCahce);
+            string destPath = GetFullPath(filename, ConfigManager.EncryptCache);
             _ = Directory.CreateDirectory(Path.GetDirectoryName(destPath));
-            if (ConfigManager.EncryptCahce)
+            if (ConfigManager.EncryptCache)
                 rijndael.EncryptFile(sourcePath, destPath);
             else
                 File.Copy(sourcePath, destPath, true);
@@ -102,9 +102,9 @@ namespace PandA.Cache
             if (!forceWrite && Contains(filename, modified))
                 return;
             CacheManager.EnsureDirectoryExists(CacheManager.CacheDir);
-            string fullpath = GetFullPath(filename, ConfigManager.EncryptCahce);
+            string fullpath = GetFullPath(filename, ConfigManager.EncryptCache);
             _ = Directory.CreateDirectory(Path.GetDirectoryName(fullpath));
-            if (ConfigManager.EncryptCahce)
+            if (ConfigManager.EncryptCache)
                 await rijndael.EncryptBytesAsync(data, fullpath);
             else
             {

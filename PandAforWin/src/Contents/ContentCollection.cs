@@ -27,7 +27,7 @@ namespace PandA.Contents
             return collection;
         }
 
-        internal ContentDirectory GetResoucesTree()
+        internal ContentDirectory GetResourcesTree()
         {
             var directories = this.Where(item => item.ContentType == ContentType.Directory).Select(item => (ContentDirectory)item);
             var root = directories.Where(x => x.IsRoot).First();

@@ -95,7 +95,7 @@ internal class MainForm : Form
       Text = "更新 (&R)",
       ShortcutKeys = Keys.R | Keys.Control
     };
-    refresh.Click += Upadate;
+    refresh.Click += UpdatePage;
     // Enabled states are refreshed only when this menu opens; several handlers on the same event
     // each update one item.
     toolsMenu.DropDownOpening += (sender, e) => refresh.Enabled = tabControl.SelectedTab is IUpdateable;
@@ -238,7 +238,7 @@ internal class MainForm : Form
     }
   }
 
-  private void Upadate(object? sender, EventArgs e)
+  private void UpdatePage(object? sender, EventArgs e)
   {
     // The type check is repeated here because the Ctrl+R shortcut can fire without the menu
     // opening; on a tab that does not support the command it does nothing.
@@ -247,12 +247,12 @@ internal class MainForm : Form
 
   private void Synchronize(object? sender, EventArgs e)
   {
-    if (tabControl.SelectedTab is ISynchronizable sbmTab) sbmTab.Synchronize();
+    if (tabControl.SelectedTab is ISynchronizable synchronizableTab) synchronizableTab.Synchronize();
   }
 
   private void SaveAsCsv(object? sender, EventArgs e)
   {
-    if (tabControl.SelectedTab is ICsvExportable sbmTab) sbmTab.SaveAsCsv();
+    if (tabControl.SelectedTab is ICsvExportable exportableTab) exportableTab.SaveAsCsv();
   }
 
   /// <summary>
@@ -289,7 +289,7 @@ internal class MainForm : Form
     // The timetable tab is selected first so that the assignment details appear on the visible
     // page.
     tabControl.SelectedTab = timetableTab;
-    timetableTab.ShowAssighmentInformation(guid);
+    timetableTab.ShowAssignmentInformation(guid);
   }
 
 

@@ -125,7 +125,7 @@ namespace PandA.Feedback
 		private void EditAttachments(object sender, EventArgs e)
 		{
 			OptionsForm form = new();
-			options = form.ShowDailog(options);
+			options = form.ShowDialog(options);
 		}
 
 		private void Send(object sender, EventArgs e)

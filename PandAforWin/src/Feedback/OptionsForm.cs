@@ -85,7 +85,7 @@ namespace PandA.Feedback
 			};
 		}
 
-		internal AttachmentOptions ShowDailog(AttachmentOptions options)
+		internal AttachmentOptions ShowDialog(AttachmentOptions options)
 		{
 			cancel = true;
 			cb_logFile.Checked = options.LogFile;

@@ -24,7 +24,7 @@ namespace PandA.Plugins
         const string PLUGIN_DIRECTORY = "./plugins";
         static readonly List<PluginInformation> pluginInformation = new List<PluginInformation>();
         static readonly Dictionary<Guid, bool> enabledList = new Dictionary<Guid, bool>();
-        static readonly Dictionary<Guid, Action> terminaters = new Dictionary<Guid, Action>();
+        static readonly Dictionary<Guid, Action> terminators = new Dictionary<Guid, Action>();
         static readonly Dictionary<Guid, Action<IEnumerable<Assignment>>> assignmentReminders = new Dictionary<Guid, Action<IEnumerable<Assignment>>>();
         static readonly Dictionary<Guid, Action<IEnumerable<Assignment>>> newAssignmentNotifyers = new Dictionary<Guid, Action<IEnumerable<Assignment>>>();
         static readonly Dictionary<Guid, Func<IEnumerable<MimeType>>> mimeGetters = new Dictionary<Guid, Func<IEnumerable<MimeType>>>();
@@ -145,9 +145,9 @@ namespace PandA.Plugins
             }
             foreach (var attribute in Attribute.GetCustomAttributes(type, typeof(RequireVersionAttribute)))
             {
-                var crequiredVersion = (RequireVersionAttribute)attribute;
-                DebugAssist.DebugPrint($"Requires {crequiredVersion}.", LogLevel.Verbose);
-                if (!crequiredVersion.CheckVersion(Kernel.Version, pluginVersion))
+                var requiredVersion = (RequireVersionAttribute)attribute;
+                DebugAssist.DebugPrint($"Requires {requiredVersion}.", LogLevel.Verbose);
+                if (!requiredVersion.CheckVersion(Kernel.Version, pluginVersion))
                 {
                     return false;
                 }
@@ -186,7 +186,7 @@ namespace PandA.Plugins
             var menu = plugin.Menu;
             var icon = plugin.Icon;
             pluginInformation.Add(new PluginInformation(guid, type.Assembly, name, description, menu, icon));
-            terminaters.Add(guid, () =>
+            terminators.Add(guid, () =>
             {
                 DebugAssist.DebugPrint("Unload " + name + ".", LogLevel.Info);
                 enabledList.Remove(guid);
@@ -252,13 +252,13 @@ namespace PandA.Plugins
 
         internal static void UnloadAll()
         {
-            foreach (var terminate in terminaters.Values)
+            foreach (var terminate in terminators.Values)
             {
                 terminate();
             }
             pluginInformation.Clear();
             enabledList.Clear();
-            terminaters.Clear();
+            terminators.Clear();
             assignmentReminders.Clear();
             newAssignmentNotifyers.Clear();
             mimeGetters.Clear();
@@ -270,10 +270,10 @@ namespace PandA.Plugins
 
         internal static void Unload(Guid guid)
         {
-            terminaters[guid]();
+            terminators[guid]();
             pluginInformation.RemoveAll(info => info.Guid == guid);
             enabledList.Remove(guid);
-            terminaters.Remove(guid);
+            terminators.Remove(guid);
             assignmentReminders.Remove(guid);
             newAssignmentNotifyers.Remove(guid);
             mimeGetters.Remove(guid);

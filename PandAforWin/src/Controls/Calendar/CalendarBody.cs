@@ -173,7 +173,7 @@ namespace PandA.Controls.Calendar
             }
         }
 
-        protected virtual void OnDaysupdated(EventArgs e)
+        protected virtual void OnDaysUpdated(EventArgs e)
         {
             this.DaysUpdated?.Invoke(this, e);
         }
@@ -217,7 +217,7 @@ namespace PandA.Controls.Calendar
                 }
             }
 
-            this.OnDaysupdated(EventArgs.Empty);
+            this.OnDaysUpdated(EventArgs.Empty);
         }
 
     }

@@ -257,15 +257,15 @@ namespace PandA.Controls.Calendar
 			if (hour.ValueAsInt < 0)
 			{
 				hour.ValueAsInt = 23;
-				var previois = CreateDateTime(day).AddDays(-1);
-				if (previois.Year < year.Minimum)
+				var previous = CreateDateTime(day).AddDays(-1);
+				if (previous.Year < year.Minimum)
 				{
 					hour.ValueAsInt = 0;
 					return;
 				}
-				day = previois.Day;
-				year.Value = previois.Year;
-				month.Value = previois.Month;
+				day = previous.Day;
+				year.Value = previous.Year;
+				month.Value = previous.Month;
 				SetDays();
 			}
 			else if (hour.ValueAsInt > 23)

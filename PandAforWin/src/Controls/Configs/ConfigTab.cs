@@ -22,7 +22,7 @@ namespace PandA.Controls.Configs
 				Width = 200,
 				Parent = this
 			};
-			cb_startup.CheckedChanged += (semder, e) =>
+			cb_startup.CheckedChanged += (sender, e) =>
 			{
 				if (cb_startup.Checked) Kernel.AddToStartup();
 				else Kernel.RemoveFromStartup();

@@ -19,9 +19,9 @@ namespace PandA.Controls.Resource
         /// <summary>
         /// <see cref="ContentNode"/> クラスのインスタンスを初期化します。
         /// </summary>
-        /// <param name="filelds">フィールド情報</param>
-        internal ContentNode(params object[] filelds)
-            : base(filelds)
+        /// <param name="fields">フィールド情報</param>
+        internal ContentNode(params object[] fields)
+            : base(fields)
         {
         }
         #endregion

@@ -122,17 +122,17 @@ namespace PandA.Controls.Scores
                 return;
             }
 
-            var hoge = this.Rows[e.RowIndex1] as ScoreTableRow;
-            var fuga = this.Rows[e.RowIndex2] as ScoreTableRow;
-            e.SortResult = hoge!.RowIndex.CompareTo(fuga!.RowIndex);
+            var row1 = this.Rows[e.RowIndex1] as ScoreTableRow;
+            var row2 = this.Rows[e.RowIndex2] as ScoreTableRow;
+            e.SortResult = row1!.RowIndex.CompareTo(row2!.RowIndex);
         }
 
         private void Sort()
         {
-            bool predicator(DataGridViewColumn column) => column.HeaderCell.SortGlyphDirection != SortOrder.None;
+            bool isSorted(DataGridViewColumn column) => column.HeaderCell.SortGlyphDirection != SortOrder.None;
             var sortedColumns = this.Columns
                 .Cast<DataGridViewColumn>()
-                .Where(predicator);
+                .Where(isSorted);
 
             // With no header carrying a glyph, the recorded positions are left as they were.
             if (!sortedColumns.Any())

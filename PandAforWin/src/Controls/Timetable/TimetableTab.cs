@@ -31,7 +31,7 @@ namespace PandA.Controls.Timetable
         private readonly Label lb_period;
         private readonly Button open_assignment;
         private readonly Button open_announcements;
-        private readonly Button open_resouces;
+        private readonly Button open_resources;
         private readonly Button open_zoom;
 
         private readonly GroupBox gb_unsubmitted;
@@ -84,14 +84,14 @@ namespace PandA.Controls.Timetable
             open_assignment.Click += OpenAssignmentsPage;
             open_announcements = new Button() { Text = "お知らせ", Enabled = false, Top = 115, Left = 600, Size = new Size(80, 30), Parent = this };
             open_announcements.Click += ShowAnnouncementsList;
-            open_resouces = new Button() { Text = "授業資料", Enabled = false, Top = 115, Left = 700, Size = new Size(80, 30), Parent = this };
-            open_resouces.Click += ShowResourcesList;
+            open_resources = new Button() { Text = "授業資料", Enabled = false, Top = 115, Left = 700, Size = new Size(80, 30), Parent = this };
+            open_resources.Click += ShowResourcesList;
             open_zoom = new Button() { Text = "Zoom", Enabled = false, Top = 115, Left = 800, Size = new Size(80, 30), Parent = this };
             open_zoom.Click += OpenZoomSchedule;
 
             gb_unsubmitted = new GroupBox() { Text = "未提出課題", Top = 180, Left = 500, Size = new Size(425, 400), Parent = this };
             previous = new Button() { Text = "< 前", Enabled = false, Top = 28, Left = 20, Size = new Size(50, 25), Parent = gb_unsubmitted };
-            previous.Click += (sener, e) =>
+            previous.Click += (sender, e) =>
             {
                 unsubmittedIndex--;
                 SetLeastAssignment();
@@ -112,7 +112,7 @@ namespace PandA.Controls.Timetable
             new Label() { Text = "課題内容:", Top = 140, Left = 20, Width = 60, Parent = gb_unsubmitted };
             lb_unsubmitted_instructions = new TextBox() { Text = "-", Top = 140, Left = 80, Multiline = true, ReadOnly = true, BackColor = BackColor, BorderStyle = BorderStyle.FixedSingle, ScrollBars = ScrollBars.Vertical, Size = new Size(320, 230), Parent = gb_unsubmitted };
 
-            SizeChanged += (sener, e) =>
+            SizeChanged += (sender, e) =>
             {
                 gb_unsubmitted.Width = Width - 530;
                 gb_unsubmitted.Height = Height - 205;
@@ -138,7 +138,7 @@ namespace PandA.Controls.Timetable
             id = null;
             lb_name.Text = "-";
             lb_period.Text = "-";
-            open_assignment.Enabled = open_announcements.Enabled = open_resouces.Enabled = open_zoom.Enabled = false;
+            open_assignment.Enabled = open_announcements.Enabled = open_resources.Enabled = open_zoom.Enabled = false;
             ResetNearest();
         }
 
@@ -171,7 +171,7 @@ namespace PandA.Controls.Timetable
 
             term.Text = term_object.ToString();
             var year = term_object.Year;
-            var term20 = term_object.Term;
+            var currentTerm = term_object.Term;
 
             var now = DateTime.UtcNow;
 
@@ -179,15 +179,15 @@ namespace PandA.Controls.Timetable
             {
                 var id = pair.Key;
                 var lp = pair.Value;
-                if (lp.Year != year || (Terms)lp.Term != term20) continue;
+                if (lp.Year != year || (Terms)lp.Term != currentTerm) continue;
 
                 int day;
                 if ((day = (int)lp.OpenDayOfWeek.Value - 1) is < 0 or >= 5) continue;
 
-                int priod;
-                if ((priod = lp.Period - 1) is < 0 or >= 5) continue;
+                int period;
+                if ((period = lp.Period - 1) is < 0 or >= 5) continue;
 
-                LectureCell lecture = ConfigManager.TimetableLayout is TimetableLayout.Normal ? cells[day, priod] : cells[priod, day];
+                LectureCell lecture = ConfigManager.TimetableLayout is TimetableLayout.Normal ? cells[day, period] : cells[period, day];
                 lecture.Id = id;
                 lecture.Text = Lecture.LectureNames[id];
 
@@ -219,7 +219,7 @@ namespace PandA.Controls.Timetable
 
             this.id = id;
 
-            open_assignment.Enabled = open_announcements.Enabled = open_resouces.Enabled = open_zoom.Enabled = true;
+            open_assignment.Enabled = open_announcements.Enabled = open_resources.Enabled = open_zoom.Enabled = true;
 
             // A lecture without a timetable period (added by the user, or an intensive course) is not in the tables.
             var name = Lecture.LectureNames.TryGetValue(id, out var lectureName) ? lectureName : ConfigManager.Assignments.First(assignment => assignment.Lecture.Id == id).Lecture.Name;
@@ -265,7 +265,7 @@ namespace PandA.Controls.Timetable
             previous.Enabled = next.Enabled = submit.Enabled = false;
         }
 
-        internal void ShowAssighmentInformation(Guid guid)
+        internal void ShowAssignmentInformation(Guid guid)
         {
             var assignment = ConfigManager.Assignments[guid];
 

@@ -38,13 +38,13 @@ namespace PandA.Net.HtmlParser
         };
 
         private readonly string source;
-        private int positon;
+        private int position;
         protected HtmlTag currentTag;
         protected Stack<string> tags = new Stack<string>();
 
-        protected char CurrentChar => source[positon];
-        protected bool Eof => positon >= source.Length;
-        protected int Remaining => source.Length - positon;
+        protected char CurrentChar => source[position];
+        protected bool Eof => position >= source.Length;
+        protected int Remaining => source.Length - position;
         internal HtmlTag Tree { get; private set; }
 
         internal Parser(string source)
@@ -59,22 +59,22 @@ namespace PandA.Net.HtmlParser
                 SkipWhiteSpace();
                 if (Remaining >= 9 && Peek(9).ToUpper() == "<!DOCTYPE")
                 {
-                    while (CurrentChar != '>') positon++;
-                    positon++;
+                    while (CurrentChar != '>') position++;
+                    position++;
                 }
                 while (!Eof)
                 {
                     SkipComment();
                     if (CurrentChar == '<')
                     {
-                        int start = positon;
-                        positon++;
+                        int start = position;
+                        position++;
                         SkipWhiteSpace();
                         if (CurrentChar != '/')
                         {
                             if (tags.Count>0 && plainTags.Contains(tags.Peek()))
                             {
-                                currentTag.AddChild((HtmlText)source.Substring(start, positon - start));
+                                currentTag.AddChild((HtmlText)source.Substring(start, position - start));
                                 ReadText();
                                 continue;
                             }
@@ -100,16 +100,16 @@ namespace PandA.Net.HtmlParser
                             }
 
                             ReadAttributes(newTag);
-                            positon++;
+                            position++;
                         }
                         else
                         {
-                            positon++;
+                            position++;
                             SkipWhiteSpace();
                             string name = ReadTagName();
                             if (tags.Pop().ToUpper() != name.ToUpper()) throw new HtmlParserException();
-                            while (CurrentChar != '>') positon++;
-                            positon++;
+                            while (CurrentChar != '>') position++;
+                            position++;
                             SkipComment();
                             currentTag = currentTag.Parent ?? currentTag;
                         }
@@ -128,18 +128,18 @@ namespace PandA.Net.HtmlParser
             }
         }
 
-        protected string Peek(int length = 1) => source.Substring(positon, length);
+        protected string Peek(int length = 1) => source.Substring(position, length);
 
         protected string Read(int length)
         {
-            string result = source.Substring(positon, length);
-            positon += length;
+            string result = source.Substring(position, length);
+            position += length;
             return result;
         }
 
         protected int Progress(int value)
         {
-            return positon += value;
+            return position += value;
         }
 
         protected virtual bool IsWhiteSpace(char c)
@@ -149,7 +149,7 @@ namespace PandA.Net.HtmlParser
 
         protected void SkipWhiteSpace()
         {
-            while (!Eof && IsWhiteSpace(CurrentChar)) positon++;
+            while (!Eof && IsWhiteSpace(CurrentChar)) position++;
         }
 
         protected virtual void SkipComment()
@@ -157,9 +157,9 @@ namespace PandA.Net.HtmlParser
             SkipWhiteSpace();
             if (Remaining < 4) return;
             if (Peek(4) != "<!--") return;
-            positon += 4;
-            while (Peek(3) != "-->") positon++;
-            positon += 3;
+            position += 4;
+            while (Peek(3) != "-->") position++;
+            position += 3;
             SkipComment();
         }
 
@@ -169,7 +169,7 @@ namespace PandA.Net.HtmlParser
             while (!IsWhiteSpace(CurrentChar) && CurrentChar != '>' && CurrentChar != '/')
             {
                 tag.Append(CurrentChar);
-                positon++;
+                position++;
             }
             SkipWhiteSpace();
             return tag.ToString().ToLower();
@@ -185,16 +185,16 @@ namespace PandA.Net.HtmlParser
                 while (CurrentChar != '=' && CurrentChar != '>' && !IsWhiteSpace(CurrentChar))
                 {
                     key.Append(CurrentChar);
-                    positon++;
+                    position++;
                 }
                 SkipWhiteSpace();
                 char separator;
                 if (Peek(1) == "=")
                 {
-                    positon++;
+                    position++;
                     SkipWhiteSpace();
                     separator = CurrentChar;
-                    if (separator == '"' || separator == '\'') positon++;
+                    if (separator == '"' || separator == '\'') position++;
                     else separator = '\0';
                 }
                 else
@@ -206,13 +206,13 @@ namespace PandA.Net.HtmlParser
                 while (separator != '\0' ? CurrentChar != separator : !IsWhiteSpace(CurrentChar) && CurrentChar != '>')
                 {
                     value.Append(CurrentChar);
-                    positon++;
+                    position++;
                 }
                 tag.AddAttribute(key.ToString(), value.ToString());
-                if (separator != '\0') positon++;
+                if (separator != '\0') position++;
                 SkipWhiteSpace();
             }
-            while (CurrentChar != '>') positon++;
+            while (CurrentChar != '>') position++;
         }
 
         private void ReadText()
@@ -221,7 +221,7 @@ namespace PandA.Net.HtmlParser
             while (CurrentChar != '<')
             {
                 text.Append(CurrentChar);
-                positon++;
+                position++;
             }
             currentTag.AddChild((HtmlText)text.ToString());
         }

@@ -69,13 +69,13 @@ namespace PandA.Net.Server
 
         internal static CssBuilder FontStyle()
         {
-            CssSelector universalSelecter = new CssSelector("*")
+            CssSelector universalSelector = new CssSelector("*")
             {
                 { "font-size", "16px" },
                 { "font-family", "'Hiragino Kaku Gothic ProN',YuGothicM,YuGothic,sans-serif" }
             };
             CssBuilder font = new CssBuilder();
-            font.AddSelector(universalSelecter);
+            font.AddSelector(universalSelector);
 
             CssSelector fontFace1 = new CssSelector("@font-face")
             {
@@ -185,12 +185,12 @@ namespace PandA.Net.Server
                 }
                 );
 
-                var aSelecterOnHover = new CssSelector("a:hover")
+                var aSelectorOnHover = new CssSelector("a:hover")
                 {
                     { "background-color", "#2a2a2a" }
                 };
 
-            CssSelector ulBlock = ulValue.AddSelector(liValue.AddSelector(aSelecterOnHover));
+            CssSelector ulBlock = ulValue.AddSelector(liValue.AddSelector(aSelectorOnHover));
             headerBlock.AddSelector(ulBlock);
 
             return commonStyle;

@@ -8,7 +8,7 @@ namespace PandA.Net.Server.Command
 {
     internal static class CommandPage
     {
-        #region constatnt
+        #region constant
         internal const string BasePath = "/cmd";
         #endregion
 
