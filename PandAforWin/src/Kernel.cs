@@ -48,7 +48,7 @@ internal static class Kernel
     /// 4097, apart from the normal exit code 0.
     /// </summary>
     internal const int EXIT_ERROR = 1 << 12;
-    internal const int EXIT_ERROR_AUTHENTICATION = (1 << 12) + 1;
+    internal const int EXIT_ERROR_AUTHENTICATION = EXIT_ERROR + 1;
 
     internal const int SUPPORT_START = 2020;
     internal const int SUPPORT_END = 2200;

@@ -20,7 +20,7 @@ namespace PandA.Api
     /// </summary>
     public abstract class JsonObjectBase
     {
-        private static readonly XorShift128 prng = new XorShift128((int) DateTime.UtcNow.GetHashCode());
+        private static readonly XorShift128 prng = new XorShift128(DateTime.UtcNow.GetHashCode());
         private static readonly HttpClientHandler handler;
         private static readonly HttpClient client;
 

@@ -32,7 +32,7 @@ namespace PandA.Config
                 {
                     ConfigManager.ClearCredential();
                     MessageBox.Show("認証に失敗しました。\nログイン情報を削除して終了します。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    Environment.Exit(4097);
+                    Environment.Exit(Kernel.EXIT_ERROR_AUTHENTICATION);
                 }
 
                 return null;

@@ -310,7 +310,7 @@ internal class MainForm : Form
 
     ClearCredential();
     // Environment.Exit ends the process directly, so the FormClosing logic is not run.
-    Environment.Exit(0);
+    Environment.Exit(Kernel.EXIT_NORMAL);
 
   }
 

@@ -175,7 +175,7 @@ namespace PandA.Controls
 			{
 				Text = "終了"
 			};
-			exit.Click += (sender, e) => Environment.Exit(0);
+			exit.Click += (sender, e) => Environment.Exit(Kernel.EXIT_NORMAL);
 			Add(exit);
 		}
 		private void Add(ToolStripItem item) => _base.ContextMenuStrip.Items.Add(item);

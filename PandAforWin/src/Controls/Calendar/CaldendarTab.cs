@@ -48,8 +48,8 @@ namespace PandA.Controls.Calendar
             var current = DateTime.Now;
             this.year = new CustomNumericUpDown
             {
-                Minimum = 2020,
-                Maximum = 2200,
+                Minimum = Kernel.SUPPORT_START,
+                Maximum = Kernel.SUPPORT_END,
                 Value = current.Year,
                 TextAlign = HorizontalAlignment.Right,
                 Increment = 1,
@@ -183,7 +183,7 @@ namespace PandA.Controls.Calendar
             // instead of leaving the year range.
             if (this.month.ValueAsInt < 1)
             {
-                if (this.year.ValueAsInt != 2020)
+                if (this.year.ValueAsInt != Kernel.SUPPORT_START)
                 {
                     this.month.ValueAsInt = 12;
                     this.year.ValueAsInt--;
@@ -195,7 +195,7 @@ namespace PandA.Controls.Calendar
             }
             else if (this.month.ValueAsInt > 12)
             {
-                if (this.year.ValueAsInt != 2200)
+                if (this.year.ValueAsInt != Kernel.SUPPORT_END)
                 {
                     this.month.ValueAsInt = 1;
                     this.year.ValueAsInt++;

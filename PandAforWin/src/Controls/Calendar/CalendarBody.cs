@@ -145,7 +145,7 @@ namespace PandA.Controls.Calendar
         {
             if (this.Month < 1)
             {
-                if (this.Year == 2020)
+                if (this.Year == Kernel.SUPPORT_START)
                 {
                     this.Month = 1;
                 }
@@ -157,7 +157,7 @@ namespace PandA.Controls.Calendar
             }
             else if (this.Month > 12)
             {
-                if (this.Year == 2200)
+                if (this.Year == Kernel.SUPPORT_END)
                 {
                     this.Month = 12;
                 }

@@ -30,8 +30,8 @@ namespace PandA.Controls.Calendar
 			Icon = Resources.Icon;
 			this.year = new ExtendedNumericUpDown()
 			{
-				Minimum = 2020,
-				Maximum = 2200,
+				Minimum = Kernel.SUPPORT_START,
+				Maximum = Kernel.SUPPORT_END,
 				Value = year,
 				TextAlign = HorizontalAlignment.Right,
 				Increment = 1,
@@ -231,7 +231,7 @@ namespace PandA.Controls.Calendar
 		{
 			if (month.ValueAsInt < 1)
 			{
-				if (year.ValueAsInt == 2020)
+				if (year.ValueAsInt == Kernel.SUPPORT_START)
 				{
 					month.ValueAsInt = 1;
 					return;
@@ -241,7 +241,7 @@ namespace PandA.Controls.Calendar
 			}
 			else if (month.ValueAsInt > 12)
 			{
-				if (year.ValueAsInt == 2200)
+				if (year.ValueAsInt == Kernel.SUPPORT_END)
 				{
 					month.ValueAsInt = 12;
 					return;
