@@ -98,7 +98,7 @@ namespace PandA.Assignments {
         private static StreamContent CreateFileContent (string path) {
             var stream = new FileStream (path, FileMode.Open, FileAccess.Read);
             var mime = MimeType.FromExtension (Path.GetExtension (path), Plugins.PluginManager.CustomMimes);
-            var content = new StreamContent (stream) {
+            return new StreamContent (stream) {
                 Headers = {
                     ContentDisposition = new ContentDispositionHeaderValue ("form-data") {
                         Name = "\"upload\"",
@@ -107,7 +107,6 @@ namespace PandA.Assignments {
                     ContentType = new MediaTypeHeaderValue (mime?.Mime ?? "application/octet-stream")
                 }
             };
-            return content;
         }
     }
 }

@@ -53,7 +53,7 @@ namespace PandA.Controls
             // handle, is caught and the action is skipped.
             try
             {
-                _ = @this.Invoke(action as Delegate);
+                _ = @this.Invoke(action);
             }
             catch (InvalidOperationException)
             {
@@ -65,7 +65,7 @@ namespace PandA.Controls
             // Unlike the Action overload, this calls the function directly when no marshalling is
             // needed and lets exceptions propagate.
             return @this.InvokeRequired
-                ? (T)@this.Invoke(action as Delegate)!
+                ? (T)@this.Invoke(action)!
                 : action();
         }
 

@@ -117,8 +117,8 @@ namespace PandA.Controls
 		{
 			if (sender is ToolStripMenuItem item)
 			{
-				var remindTime = (RemindTime)(item.Tag);
-				ConfigManager.ChangeRemindTime((Guid)(((ToolStripMenuItem)(item.OwnerItem)).Tag), remindTime);
+				var remindTime = (RemindTime)item.Tag;
+				ConfigManager.ChangeRemindTime((Guid)((ToolStripMenuItem)item.OwnerItem).Tag, remindTime);
 			}
 		}
 		private void ShowAssignmentInformation(object sender, EventArgs e)

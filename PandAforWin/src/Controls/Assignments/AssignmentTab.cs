@@ -523,7 +523,7 @@ namespace PandA.Controls.Assignments
                     continue;
                 }
                 AssignmentSortColumn = column.Index;
-                AssignmentSortOrder = (Config.App.SortOrder)(byte)sortOrder;
+                AssignmentSortOrder = (Config.App.SortOrder)sortOrder;
             }
         }
 

@@ -293,7 +293,7 @@ namespace PandA.Controls.Assignments
                 if (sort != SortOrder.None)
                 {
                     ConfigManager.AssignmentSortColumn = column.Index;
-                    ConfigManager.AssignmentSortOrder = (PandA.Config.App.SortOrder)(byte)sort;
+                    ConfigManager.AssignmentSortOrder = (PandA.Config.App.SortOrder)sort;
                 }
             }
         }

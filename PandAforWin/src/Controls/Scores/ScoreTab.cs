@@ -37,7 +37,7 @@ namespace PandA.Controls.Scores
                         if (sortOrder != SortOrder.None)
                         {
                             ConfigManager.ScoreSortColumn = column.Index;
-                            ConfigManager.ScoreSortOrder = (Config.App.SortOrder)(byte)sortOrder;
+                            ConfigManager.ScoreSortOrder = (Config.App.SortOrder)sortOrder;
                         }
                     }
                 }

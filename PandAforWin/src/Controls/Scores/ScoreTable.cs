@@ -86,7 +86,7 @@ namespace PandA.Controls.Scores
                     if (direction != SortOrder.None)
                     {
                         ConfigManager.ScoreSortColumn = column.Index;
-                        ConfigManager.ScoreSortOrder = (PandA.Config.App.SortOrder)(byte)direction;
+                        ConfigManager.ScoreSortOrder = (PandA.Config.App.SortOrder)direction;
                     }
                 }
             }
