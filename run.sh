@@ -13,7 +13,7 @@ fi
 dotnet build PandA.slnx -v q -nologo
 # The example plugin goes to the app's ./plugins.
 mkdir -p PandAforWin/bin/Debug/net48/plugins
-cp 002_PandAPlugins/Example/bin/Debug/net48/PandAforWin.ExamplePlugin.dll PandAforWin/bin/Debug/net48/plugins/
+cp PandAPlugins/Example/bin/Debug/net48/PandAforWin.ExamplePlugin.dll PandAforWin/bin/Debug/net48/plugins/
 url="http://127.0.0.1:${PANDA_PORT:-8931}"
 # The browser stand-in: links the app opens are written to browser.log.
 export PATH="$PWD/stubs/browser:$PATH" PANDA_BROWSER_LOG="$PWD/browser.log"
