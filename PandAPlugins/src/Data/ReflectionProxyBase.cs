@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -34,9 +33,9 @@ namespace PandA.Plugins.Data
             }
         }
 
-        private static object GetStaticPropertyValue(Type T, string name, BindingFlags bindingAttr)
+        private static object GetStaticPropertyValue(Type type, string name, BindingFlags bindingAttr)
         {
-            return T.GetProperty(name, bindingAttr).GetValue(T, BindingFlags.Static, null, null, (CultureInfo)null);
+            return type.GetProperty(name, bindingAttr).GetValue(type, BindingFlags.Static, null, null, null);
         }
 
         /// <summary>

@@ -15,13 +15,12 @@ namespace PandA.Plugins.Utils
         {
             get
             {
-                var result = Path.Combine
+                return Path.Combine
                 (
                     Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                     "PandAforWin",
                     "Plugins"
                 );
-                return result;
             }
         }
     }
