@@ -1,5 +1,5 @@
 // Stand-in for the Windows notification host: the members of Microsoft.Toolkit.Uwp.Notifications and of the
-// Windows.* types that 003_PandA calls, and nothing more. The real package needs the Windows SDK contracts,
+// Windows.* types that PandA/ calls, and nothing more. The real package needs the Windows SDK contracts,
 // which this machine cannot load. A toast is built as XML as on Windows; showing one writes its text lines
 // to standard error (one "[toast]" line each), and the history keeps what was shown so updates and removals
 // work. Nothing is drawn and no toast is ever activated.
