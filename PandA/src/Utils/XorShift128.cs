@@ -79,7 +79,7 @@ namespace PandA.Utils
             if (minValue == maxValue)
                 return minValue;
             else
-                return (Int32)(NextUInt32() % (UInt32)((Int64)maxValue - minValue) + (Int64)minValue);
+                return (Int32)(NextUInt32() % (UInt32)((Int64)maxValue - minValue) + minValue);
         }
 
         public UInt64 NextUInt64()
