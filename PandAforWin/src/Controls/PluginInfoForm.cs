@@ -24,7 +24,7 @@ namespace PandA.Controls
             // Falls back to the application icon when the plugin supplies none.
             this.Icon = info.Icon ?? Resources.Icon;
 
-            var c1 = new Label
+            var nameCaption = new Label
             {
                 Text = "名前:",
                 Top = 20,
@@ -32,7 +32,7 @@ namespace PandA.Controls
                 Width = 40,
                 Parent = this,
             };
-            var c2 = new Label
+            var nameLabel = new Label
             {
                 Text = info.Name,
                 Top = 20,
@@ -41,7 +41,7 @@ namespace PandA.Controls
                 Parent = this,
             };
 
-            var c3 = new Label
+            var locationCaption = new Label
             {
                 Text = "場所:",
                 Top = 50,
@@ -49,7 +49,7 @@ namespace PandA.Controls
                 Width = 40,
                 Parent = this,
             };
-            var c4 = new Label
+            var locationLabel = new Label
             {
                 Text = info.Assembly.Location,
                 Top = 50,
@@ -59,7 +59,7 @@ namespace PandA.Controls
                 Parent = this,
             };
 
-            var c5 = new Label
+            var descriptionCaption = new Label
             {
                 Text = "説明:",
                 Top = 110,

@@ -471,15 +471,15 @@ namespace PandA.Controls.Assignments
                 SiteInformationCollection sites = await Client.GetSitesInformation();
                 // The HashSet collapses duplicate sites, so a site reached through several visible
                 // assignments is added once and its assignment page fetched once.
-                HashSet<SiteInformation> sites2 = new HashSet<SiteInformation>();
+                HashSet<SiteInformation> visibleSites = new HashSet<SiteInformation>();
                 foreach (var guid in guids)
                 {
-                    sites2.Add(sites[ConfigManager.Assignments[guid].Lecture.Id]);
+                    visibleSites.Add(sites[ConfigManager.Assignments[guid].Lecture.Id]);
                 }
 
                 var submissionStates = new Dictionary<Guid, bool>(cnt);
                 int updatedCnt = 0;
-                foreach (var site in sites2)
+                foreach (var site in visibleSites)
                 {
                     var assignmentPage = site.AssignmentPage;
                     // Sites without an assignment page are logged and skipped, and their

@@ -130,19 +130,19 @@ namespace PandA.Net.Server
             foreach (var assignment in pageAssignments)
             {
                 var assignmentId = new Anchor($"/assignment/{assignment.Guid}", assignment.Name);
-                var lectureName2 = new HtmlText(assignment.LectureName);
-                var dueTime2 = new HtmlText(assignment.DueTimeStr);
+                var lectureName = new HtmlText(assignment.LectureName);
+                var dueTime = new HtmlText(assignment.DueTimeStr);
                 var remainTime = new HtmlText(RemainItem.Format(assignment.DueTime - now));
-                tableBody.Add(assignmentId, lectureName2, dueTime2, remainTime);
+                tableBody.Add(assignmentId, lectureName, dueTime, remainTime);
             }
 
             HtmlTag pValue = new Division("page-move");
             document.AddChild(pValue);
 
             string[] Disable = new[] { "disabled" };
-            var lastPage = new Anchor(BasePath + GenerateQueryString(null, -1), "前");
+            var previousPage = new Anchor(BasePath + GenerateQueryString(null, -1), "前");
             if (page > 0)
-                pValue.AddChild(lastPage);
+                pValue.AddChild(previousPage);
             else
                 pValue.AddChild(new Anchor("#", "前") { Class = Disable });
             var nextPage = new Anchor(BasePath + GenerateQueryString(null, 1), "次");
@@ -158,9 +158,9 @@ namespace PandA.Net.Server
 
                 if (count != int.MaxValue)
                     values.Add($"count={count}");
-                int tmpPage = page + pageMove + 1;
-                if (tmpPage != 1)
-                    values.Add($"page={tmpPage}");
+                int targetPage = page + pageMove + 1;
+                if (targetPage != 1)
+                    values.Add($"page={targetPage}");
                 if ((key ?? order) != "due")
                     values.Add("order=" + (key ?? order));
                 if ((key == null && direction == "des") ||
