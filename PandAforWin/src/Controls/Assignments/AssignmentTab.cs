@@ -494,7 +494,7 @@ namespace PandA.Controls.Assignments
                 {
                     MessageBox.Show("リマインド時刻を現在時刻よりも前に設定することはできません。この変更は無視されます。", "PandA for Win", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     // 元のリマインドに戻し、それを登録し直します
-                    RemindTime stored = ConfigManager.Assignments[((InternalAssignmentItem)row.Cells[7].Value).Guid].Remind;
+                    int stored = (int)ConfigManager.Assignments[((InternalAssignmentItem)row.Cells[7].Value).Guid].Remind;
                     if (!Equals(row.Cells[5].Value, stored)) row.Cells[5].Value = stored;
                     return;
                 }
