@@ -99,17 +99,17 @@ namespace PandA.Controls.Resource
 
         private void DownloadAll()
         {
-            IEnumerable<ResourceFile> list = table.Rows.Cast<DataGridViewRow>().Where(row => (bool)row.Cells[0].Value).Select(row => (ResourceFile)row.Cells[6].Value).ToList();
+            IEnumerable<ResourceFile> list = table.Rows.Cast<DataGridViewRow>().Where(row => (bool)row.Cells[0].Value).Select(row => (ResourceFile)row.Cells[6].Value);
             if (!list.Any()) return;
             using FolderBrowserDialog cfd = new() { Description = "フォルダを選択" };
             if (cfd.ShowDialog() != DialogResult.OK) return;
             string dstDir = cfd.SelectedPath;
             if (!System.IO.Directory.Exists(dstDir)) System.IO.Directory.CreateDirectory(dstDir);
+            ResourceFile[] files = new ResourceFile[list.Count()];
+            list.ToList().CopyTo(files);
             new Thread(async () =>
             {
                 bool failed = false;
-                ResourceFile[] files = new ResourceFile[list.Count()];
-                list.ToList().CopyTo(files);
                 if (!await Client.Login())
                 {
                     MessageBox.Show("PandAにログインできませんでした。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
